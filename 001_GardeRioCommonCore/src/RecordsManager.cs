@@ -131,16 +131,20 @@ namespace GardeRio.Common.Core
             // written.
             try
             {
+                // The file is read first, so the records of other model classes and race times
+                // are kept.
                 var doc = new XmlDocument();
+                if (System.IO.File.Exists("Records.xml"))
+                    doc.Load("Records.xml");
                 var records = doc["Records"] ?? doc.AppendChild(doc.CreateElement("Records"));
-                var modelClass = doc["ModelClass[@value" + ModelClass + "]"];
+                var modelClass = (XmlElement)records.SelectSingleNode("ModelClass[@value='" + ModelClass + "']");
                 if (modelClass == null)
                 {
                     modelClass = (XmlElement)records.AppendChild(doc.CreateElement("ModelClass"));
                     modelClass.Attributes.Append(doc.CreateAttribute("value")).Value =
                         ModelClass;
                 }
-                var lapTimes = doc["LapTimes"] ?? modelClass.AppendChild(doc.CreateElement("LapTimes"));
+                var lapTimes = modelClass["LapTimes"] ?? modelClass.AppendChild(doc.CreateElement("LapTimes"));
                 lapTimes.RemoveAll();
                 foreach (var lt in LapTimeRecords)
                 {
@@ -150,7 +154,7 @@ namespace GardeRio.Common.Core
                     lTime.Attributes.Append(doc.CreateAttribute("date")).Value = lt.Key.ToString();
                     lTime.Attributes.Append(doc.CreateAttribute("time")).Value = lt.Value.ToString();
                 }
-                var raceTime = doc["RaceTime[@value='" + RaceTime + "']"] ??
+                var raceTime = modelClass.SelectSingleNode("RaceTime[@value='" + RaceTime + "']") ??
                                   modelClass.AppendChild(doc.CreateElement("RaceTime"));
                 raceTime.RemoveAll();
                 raceTime.Attributes.Append(doc.CreateAttribute("value")).Value =

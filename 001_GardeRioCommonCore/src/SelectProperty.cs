@@ -2,6 +2,7 @@
  * Adds a list of choices to Property, produced on each read by a delegate that the owner assigns.
  */
 using System.Collections.Generic;
+using System.Linq;
 
 namespace GardeRio.Common.Core
 {
@@ -17,6 +18,19 @@ namespace GardeRio.Common.Core
                 // every read.
                 return GetValues == null ? new List<T>() : GetValues();
             }
+        }
+
+        // The untyped view of ISelectProperty: a value of another type is ignored, as in
+        // SetObjectValue.
+        object ISelectProperty.Value
+        {
+            get { return Value; }
+            set { SetObjectValue(value); }
+        }
+
+        IEnumerable<object> ISelectProperty.Values
+        {
+            get { return Values.Cast<object>(); }
         }
 
         public SelectProperty(bool ignore)

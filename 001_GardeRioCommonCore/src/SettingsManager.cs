@@ -68,6 +68,8 @@ namespace GardeRio.Common.Core
         public SettingsManager()
         {
             save = new object();
+            // Save starts this timer; its callback SaveTerminal writes the file and releases Save.
+            _timer = new Timer(SaveTerminal);
             // The key is 32 bytes, which AES-256 requires. Characters of _sKey are copied one per
             // byte, and positions past the string's length keep their default byte.
             byte[] buffer = new byte[32];

@@ -21,7 +21,8 @@ namespace GardeRio.Common.Log
 	/// <summary>
 	/// Уровень в лог сообщении (уровень логирования)
 	/// </summary>
-	public enum LogLevel : int { CRITICAL = 1, ERROR = 2, WSERROR = 4, WARNING = 8, SUCCESS = 16, INFO = 32, DEBUG = 64, CMD = 128 }
+	public enum LogLevel : int { CRITICAL = 1, ERROR = 2, WSERROR = 4, WARNING = 8, SUCCESS = 16, INFO = 32, DEBUG = 64, CMD = 128,
+		Force = CRITICAL, Error = ERROR, AppSatelliteError = WSERROR, Warning = WARNING, Normal = SUCCESS, Info = INFO, Debug = DEBUG, CommandError = CMD }
 
 	/// <summary>
 	/// Менеджер для обработки сообщений
@@ -43,13 +44,13 @@ namespace GardeRio.Common.Log
 		static LogManager()
 		{
 			// An empty list is created for every level so that mLoggers[level] never throws for a
-			// defined level.
+			// defined level; the callers' names share their level's value, so they share its entry.
 			mLoggers = new Dictionary<LogLevel, List<LoggerBase>>();
 			LogLevel lLogLevel;
 			foreach (string lStrLogLevel in Enum.GetNames(typeof(LogLevel)))
 			{
 				lLogLevel = (LogLevel)Enum.Parse(typeof(LogLevel), lStrLogLevel);
-				mLoggers.Add(lLogLevel, new List<LoggerBase>());
+				mLoggers[lLogLevel] = new List<LoggerBase>();
 			}
 			// Setting LogFolder creates the folder and starts the thread, so the default file
 			// handler is running and receives all levels before any caller uses the class.

@@ -22,6 +22,8 @@ namespace GardeRio.TrackController.Driver
 		public static void Start()
 		{
 			if (alive) return;
+			// A thread still draining after Shutdown is waited for, so two threads never share the queue.
+			dispatch?.Join();
 			alive = true;
 			dispatch = new Thread(DispatchQuerys);
 			dispatch.Start();

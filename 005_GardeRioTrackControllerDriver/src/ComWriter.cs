@@ -37,6 +37,8 @@ namespace GardeRio.TrackController.Driver
 		public static void Start()
 		{
 			if (alive) return;
+			// A thread still draining after Shutdown is waited for, so two threads never share the queue.
+			dispatch?.Join();
 			alive = true;
 			dispatch = new Thread(DispatchQuerys);
 			dispatch.Start();
@@ -177,10 +179,13 @@ namespace GardeRio.TrackController.Driver
 			lock (SentSyncCommands)
 				SentSyncCommands[cmd.Command] = check;
 
+			// The lock object is taken before the timer restarts, so a confirmation cannot pulse
+			// before the Wait below; until then Repeat's TryEnter fails and it tries again.
+			Monitor.Enter(check.LockObject);
+
 			// Возобновление работы таймера
 			Timer.Change(0, 600000);
 			
-			Monitor.Enter(check.LockObject);
 			// With the defaults, the command goes out at about 0, 500, 1000 and 1500 ms before the
 			// 2000 ms wait ends. On timeout the entry is removed, so it stops repeating, and
 			// SyncTimeoutException is thrown. With SendCheck false the wait is 6,000,000 ms.

@@ -583,13 +583,12 @@ namespace GardeRio.TrackController.Driver
                         SyncStartClear.Invoke();
                     ComWriter.SendCheckCommand(cmd);
                     break;
-                // Acknowledges before raising StopedComp. BeginInvoke runs the handler on a
-                // thread-pool thread, so this delegate must have exactly one subscriber or the
-                // call throws.
+                // Acknowledges before raising StopedComp, which runs on a thread-pool thread so
+                // that the reader thread goes on at once.
                 case 15:
                     ComWriter.SendCheckCommand(cmd);
                     if (StopedComp != null)
-                        StopedComp.BeginInvoke(null, null);
+                        System.Threading.Tasks.Task.Run(StopedComp);
                     break;
                 case 16:
                     if (GreenLightComp != null)
