@@ -15,6 +15,11 @@ namespace GardeRio.RaceManager.Core.Core
         [MapIgnore]
         public bool AutoSave { get; set; }
 
+        protected AutoSaveIdEntity()
+        {
+            PropertyChanged += OnPropertyChanged;
+        }
+
         void OnPropertyChanged(object o, PropertyChangedEventArgs e)
         {
             // The row is written only when AutoSave is set, the IsDirty property is the one that

@@ -20,6 +20,11 @@ namespace GardeRio.RaceManager.Core.Core
 		/// </summary>
 		public override event PropertyChangedEventHandler PropertyChanged = delegate { };
 
+		protected EditableEntity()
+		{
+			base.PropertyChanged += OnPropertyChanged;
+		}
+
 		public override void AcceptChanges()
 		{
 			base.AcceptChanges();
@@ -50,6 +55,11 @@ namespace GardeRio.RaceManager.Core.Core
 	{
 		[MapIgnore]
 		public bool AutoSave { get; set; }
+
+		protected AutoSaveEntity()
+		{
+			PropertyChanged += OnPropertyChanged;
+		}
 
 		/// <summary>
 		/// Updates only when AutoSave is on, the notice is for IsDirty and the record is dirty, so

@@ -24,6 +24,11 @@ namespace GardeRio.RaceManager.Core.Core
 
 		public override event PropertyChangedEventHandler PropertyChanged = delegate { };
 
+		protected Entity()
+		{
+			base.PropertyChanged += OnPropertyChanged;
+		}
+
 		public override void AcceptChanges()
 		{
 			base.AcceptChanges();

@@ -1,6 +1,6 @@
 /*
  * Holds the single, process-wide database context: its one instance registers the SQLite provider
- * and connection string, then hands out one DbManager per execution context, created on first use
+ * and connection string, then hands out one DbManager for the whole process, created on first use
  * and set to log every query and every failed operation. InitDataBase must be called after
  * construction. On a database file that did not exist when the instance was built, it runs the
  * schema script and seeds the racer list. On every run, it then tries the column additions and
@@ -37,8 +37,9 @@ namespace GardeRio.RaceManager.Core.Core
             "ALTER TABLE cm1carclassracers ADD COLUMN ccr_teamposition integer;"
         };
         /// <summary>
-        /// Keyed by Thread.CurrentContext.ContextID, so threads running in the same context share
-        /// one DbManager; entries are only added by the DbManager getter and are closed in Dispose.
+        /// Keyed by context ID, which is always 0 (every thread shared context 0 on .NET Framework),
+        /// so the process has one DbManager; entries are only added by the DbManager getter and are
+        /// closed in Dispose.
         /// </summary>
         private readonly Dictionary<int, DbManager> _dbManagers;
 
@@ -80,10 +81,8 @@ namespace GardeRio.RaceManager.Core.Core
         {
             get
             {
-                // Example: two calls from threads in the same context read the same ContextID and
-                // get the same cached DbManager; a call from a different context creates and
-                // caches a second one.
-                int currentContextId = Thread.CurrentContext.ContextID;
+                // Every thread uses context 0, so all calls get the same cached DbManager.
+                int currentContextId = 0;
                 if (!_dbManagers.ContainsKey(currentContextId))
                 {
                     // Created only on the first request from this context; later requests return
@@ -94,8 +93,8 @@ namespace GardeRio.RaceManager.Core.Core
                     //Все запросы к данным будут логгироваться с помощью этого обработчика
                     dbManager.AfterOperation += delegate
                     {
-                        // The delegate captures the local dbManager, so each handler logs the last
-                        // query of its own instance and not of another context's.
+                        // The delegate captures the local dbManager, so the handler logs the last
+                        // query of that instance.
                         LogManager.Log(LogLevel.Debug, "Запроса к БД", dbManager.LastQuery);
                     };
 
@@ -108,8 +107,8 @@ namespace GardeRio.RaceManager.Core.Core
 
                     #endregion
 
-                    // Cached under the context ID so the next call from this context skips
-                    // creation and returns the same instance.
+                    // Cached under the context ID so the next call skips creation and returns the
+                    // same instance.
                     _dbManagers[currentContextId] = dbManager;
                 }
                 return _dbManagers[currentContextId];

@@ -27,6 +27,10 @@ namespace GardeRio.RaceManager.Core.Core
 			add { _propertyChanged += value; }
 			remove { _propertyChanged -= value; }
 		}
+		protected JoinEntitys()
+		{
+			base.PropertyChanged += OnPropertyChanged;
+		}
 		public override void AcceptChanges()
 		{
 			base.AcceptChanges();

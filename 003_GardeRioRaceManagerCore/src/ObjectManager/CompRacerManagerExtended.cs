@@ -7,7 +7,6 @@ using BLToolkit.DataAccess;
 using BLToolkit.Data.Linq;
 using System.Linq;
 using GardeRio.RaceManager.Core.Core;
-using GardeRio.RaceManager.Core.Database;
 using GardeRio.RaceManager.Core.ObjectModel;
 
 namespace GardeRio.RaceManager.Core.ObjectManager

@@ -8,6 +8,7 @@ using BLToolkit.Data.DataProvider;
 using BLToolkit.Data.Linq;
 using BLToolkit.EditableObjects;
 
+using GardeRio.RaceManager.Core.Core;
 using GardeRio.RaceManager.Core.ObjectManager;
 using GardeRio.RaceManager.Core.ObjectModel;
 

@@ -10,7 +10,6 @@ using BLToolkit.Data.Linq;
 using System;
 using System.Collections.Generic;
 using GardeRio.RaceManager.Core.Core;
-using GardeRio.RaceManager.Core.Database;
 using GardeRio.RaceManager.Core.ObjectModel;
 
 
@@ -60,7 +59,8 @@ ORDER BY
     /// The primary key is the in-range lap count plus the largest RLP_DEC minus RLP_FINE from
     /// CM1RESULTLAPS, with coalesce making it 0 when no row exists, sorted descending. For example,
     /// 12 laps with adjustment -1 scores 11 and ranks below 12 laps with no adjustment. Ties are
-    /// ordered descending by the largest text made by joining part and time.
+    /// ordered ascending by the largest text made by joining part and time, so the earlier finish
+    /// wins.
     /// </summary>
     [SqlQuery(@"
 SELECT l.LAP_RACER FROM CM1LAPS l

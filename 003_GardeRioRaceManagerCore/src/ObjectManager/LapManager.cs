@@ -10,7 +10,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using GardeRio.RaceManager.Core.Core;
-using GardeRio.RaceManager.Core.Database;
 using GardeRio.RaceManager.Core.ObjectModel;
 
 

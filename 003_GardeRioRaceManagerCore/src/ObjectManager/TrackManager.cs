@@ -6,7 +6,6 @@ using System.Collections.Generic;
 using System.Data;
 using System.Linq;
 using GardeRio.RaceManager.Core.ObjectModel;
-using GardeRio.RaceManager.Core.ObjectModel.Info;
 using GardeRio.RaceManager.Core.Core;
 
 namespace GardeRio.RaceManager.Core.ObjectManager

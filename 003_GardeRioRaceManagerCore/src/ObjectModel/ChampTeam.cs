@@ -10,7 +10,7 @@ using GardeRio.RaceManager.Core.ObjectManager;
 namespace GardeRio.RaceManager.Core.ObjectModel
 {
     [TableName("CM1CHAMPTEAMS")]
-    public abstract class ChampTeam : AutoSaveEntity<ChampRacer>
+    public abstract class ChampTeam : AutoSaveEntity<ChampTeam>
     {
         /// <summary>
         /// The key order is ChampId at 0 and TeamId at 1.

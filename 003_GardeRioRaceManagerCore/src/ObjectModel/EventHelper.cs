@@ -5,7 +5,6 @@
 using BLToolkit.DataAccess;
 using BLToolkit.Mapping;
 using BLToolkit.Data.Linq;
-using GardeRio.RaceManager.Core.Database;
 using GardeRio.RaceManager.Core.Core;
 using GardeRio.RaceManager.Core.ObjectManager;
 

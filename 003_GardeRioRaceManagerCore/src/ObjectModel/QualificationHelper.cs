@@ -7,7 +7,6 @@ using BLToolkit.DataAccess;
 using BLToolkit.Mapping;
 using BLToolkit.Data.Linq;
 using System.Collections.Generic;
-using GardeRio.RaceManager.Core.Database;
 using GardeRio.RaceManager.Core.Core;
 using GardeRio.RaceManager.Core.ObjectManager;
 

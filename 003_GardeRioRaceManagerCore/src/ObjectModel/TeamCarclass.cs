@@ -8,7 +8,7 @@ using GardeRio.RaceManager.Core.Core;
 
 namespace GardeRio.RaceManager.Core.ObjectModel
 {
-    public abstract class TeamCarclass : AutoSaveEntity<CarclassRacer>
+    public abstract class TeamCarclass : AutoSaveEntity<TeamCarclass>
     {
         [PrimaryKey(0), MapField("TEC_CHAMP")]
         public abstract int ChampId { get; protected internal set; }

@@ -15,7 +15,7 @@ namespace GardeRio.RaceManager.Core.ObjectModel
 
         public static int Save(this Team team)
         {
-            return team.Id = TeamManager.Instance.Update(team);
+            return TeamManager.Instance.Update(team);
         }
     }
 }
