@@ -58,7 +58,7 @@ namespace GardeRio.RaceManager.RefereeLiteUI
         
         private void Emulator(CommandMessage cmd)
         {
-            if (cmd.Command == (byte)GeneralCmd.OS_MC_Start_)
+            if (cmd.Command - 0x58 == (int)GeneralCmd.IS_MC_Start)
             {
                 _partDate = DateTime.Now;
 
@@ -85,7 +85,7 @@ namespace GardeRio.RaceManager.RefereeLiteUI
                     if (!timer.Enabled) timer.Start();
             }
 
-            if (cmd.Command == (byte)GeneralCmd.OS_MC_Pause)
+            if (cmd.Command - 0x58 == (int)GeneralCmd.IS_MC_Pause)
             {
                 if (_raceTimer.Enabled) _raceTimer.Stop();
 
@@ -93,7 +93,7 @@ namespace GardeRio.RaceManager.RefereeLiteUI
                     if (timer.Enabled) timer.Stop();
             }
 
-            if (cmd.Command == (byte)GeneralCmd.OS_MC_Continue)
+            if (cmd.Command - 0x58 == (int)GeneralCmd.IS_MC_Resum)
             {
                 if (!_raceTimer.Enabled) _raceTimer.Start();
 
@@ -101,7 +101,7 @@ namespace GardeRio.RaceManager.RefereeLiteUI
                     if (!timer.Enabled) timer.Start();
             }
 
-            if (cmd.Command == (byte)GeneralCmd.OS_MC_Stop)
+            if (cmd.Command - 0x58 == (int)GeneralCmd.IS_MC_Stop_)
             {
                 if (_raceTimer.Enabled) _raceTimer.Stop();
 

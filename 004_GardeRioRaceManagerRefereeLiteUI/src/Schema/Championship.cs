@@ -6,7 +6,6 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
-using GardeRio.RaceManager.Core.Utility;
 
 namespace GardeRio.RaceManager.RefereeLiteUI.Schema
 {

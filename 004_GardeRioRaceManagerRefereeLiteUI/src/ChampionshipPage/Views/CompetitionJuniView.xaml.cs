@@ -15,7 +15,7 @@ namespace GardeRio.RaceManager.RefereeLiteUI.ChampionshipPage.Views
             InitializeComponent();
         }
 
-        private void Sort_Click(object sender, RoutedEventArgs e)
+        internal override void Sort_Click(object sender, RoutedEventArgs e)
         {
             RacersView.SortDescriptions.Clear();
 
