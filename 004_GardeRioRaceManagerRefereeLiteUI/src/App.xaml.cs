@@ -6,6 +6,7 @@ using GardeRio.RaceManager.RefereeLiteUI.Schema;
 using TStateCommand = GardeRio.Common.Core.Emuns.TerminalState;
 using GardeRio.Common.Log;
 using GardeRio.TrackController.Driver;
+using GardeRio.RaceManager.RefereeLiteUI.Track;
 
 namespace GardeRio.RaceManager.RefereeLiteUI
 {
@@ -44,6 +45,15 @@ namespace GardeRio.RaceManager.RefereeLiteUI
         {
             TController.CurrentState = TStateCommand.Запушен;
             TController.StartPort(true);
+
+            // Главное окно и рядом с ним окно заезда, которому TrackHandler передаёт события контроллера
+            var main = new MainWindow();
+            MainWindow = main;
+            main.Show();
+            var display = new RaceWindow { Owner = main, Left = main.RestoreBounds.Right, Top = main.RestoreBounds.Top };
+            Display = display;
+            TrackHandler.Instance.TrackEvent = display;
+            display.Show();
         }
     }
 }
