@@ -2,6 +2,7 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Documents;
 using System.Printing;
+using GardeRio.Common.UI.Core;
 
 namespace GardeRio.RaceManager.RefereeLiteUI.ChampionshipPage.Views
 {
@@ -52,6 +53,14 @@ namespace GardeRio.RaceManager.RefereeLiteUI.ChampionshipPage.Views
             print.DataContext = this.DataContext;
             
             print.ShowDialog();
+        }
+
+        // Список зачётов класса (CarclassNettings[код]) строится заново при показе и раскрытии списка
+        private void Nettings_Refresh(object sender, System.EventArgs e)
+        {
+            var factory = ((FrameworkElement)sender).Tag as IModelFactory;
+            if (factory != null)
+                factory.Refresh();
         }
     }
 }

@@ -47,6 +47,7 @@ namespace GardeRio.RaceManager.RefereeLiteUI.ChampionshipPage.Views
             NettingData = new Property<INetting>();
 
             this.Loaded += (o, e) => Sort_Click(null, null);            
+            this.DataContextChanged += (o, e) => Netting = _netting; // NettingData по модели, пришедшей после Netting из разметки
         }
 
         void CollectionViewSource_Filter(object sender, FilterEventArgs e)

@@ -34,6 +34,8 @@ namespace GardeRio.RaceManager.RefereeLiteUI.ChampionshipPage.Views
         public TeamsResultView()
         {
             InitializeComponent();
+            // Netting задаётся в разметке раньше, чем приходит DataContext: NettingData заполняется при его смене
+            DataContextChanged += (o, e) => Netting = _netting;
         }
     }
 }
