@@ -16,6 +16,7 @@ using GardeRio.RaceManager.RefereeLiteUI;
 using GardeRio.RaceManager.RefereeLiteUI.Schema;
 using GardeRio.RaceManager.RefereeLiteUI.Track;
 using GardeRio.TrackController.Driver;
+using GardeRio.Tests.Common;
 using Xunit;
 
 namespace GardeRio.Tests.Program
@@ -31,14 +32,6 @@ namespace GardeRio.Tests.Program
             public void StopedComp() { Events.Enqueue("stopped"); }
             public void GreenLightComp(ushort light) { Events.Enqueue("light " + light); }
             public int Laps(int track = -1) { return Events.Count(e => e.StartsWith(track < 0 ? "lap " : "lap " + track + " ")); }
-        }
-
-        private static bool WaitFor(Func<bool> condition, int seconds)
-        {
-            var end = DateTime.Now.AddSeconds(seconds);
-            while (!condition() && DateTime.Now < end)
-                Thread.Sleep(50);
-            return condition();
         }
 
         [Fact]
@@ -62,7 +55,7 @@ namespace GardeRio.Tests.Program
 
                 // 12 s of race after a 3 s countdown; AppDemo's first laps come after 5-6 s
                 CommandFactory.StartComp(12, 0, false, false, new bool[8], null, null);
-                Assert.True(WaitFor(() => Enumerable.Range(0, 8).All(t => display.Laps(t) > 0), 15));
+                Assert.True(Wait.For(() => Enumerable.Range(0, 8).All(t => display.Laps(t) > 0), 15));
 
                 CommandFactory.PauseComp(null, null);
                 Thread.Sleep(300);
@@ -76,7 +69,7 @@ namespace GardeRio.Tests.Program
                 Assert.Equal(laps, display.Laps());
 
                 CommandFactory.ResumeComp(null, null);
-                Assert.True(WaitFor(() => display.Events.Contains("stopped"), 20));
+                Assert.True(Wait.For(() => display.Events.Contains("stopped"), 20));
                 Assert.True(display.Laps() > laps);
 
                 var events = display.Events.ToList();
