@@ -1,7 +1,7 @@
 /*
  * Manages which car classes each championship racer is entered in, one row per championship, racer
- * and class. The extension filters pick rows by class, by racer, or by the team of the racer's
- * championship entry, and the manager builds add, delete, list and netting lookups on them. Only
+ * and class. The extension filters pick rows by class, by racer, or by the team chosen for the
+ * racer in a netting, and the manager builds add, delete, list and netting lookups on them. Only
  * rows returned from AddCarclass and Carclasses get AutoSave set.
  */
 using System.Collections.Generic;
@@ -23,11 +23,12 @@ namespace GardeRio.RaceManager.Core.ObjectManager
 		{
 			return table.Where(qr => qr.ChampId == champRacer.ChampId && qr.RacerId == champRacer.RacerId);
 		}
-		public static IQueryable<CarclassRacer> ForTeam(this IQueryable<CarclassRacer> table, ChampTeam champTeam)
+		public static IQueryable<CarclassRacer> ForTeam(this IQueryable<CarclassRacer> table, ChampTeam champTeam, INetting netting)
 		{
-			// The team is read through the ChampRacer association, so it comes from the racer's
-			// championship entry rather than from this row.
-			return table.Where(qr => qr.ChampId == champTeam.ChampId && qr.ChampRacer.TeamId == champTeam.TeamId);			
+			// The team is the one chosen for the racer in this netting's class protocols
+			// (NettingRacer.TeamId), so a racer may race for another team in another netting.
+			var racerIds = NettingRacerManager.Table.SelectByNetting(netting.Id).Where(nr => nr.ChampId == champTeam.ChampId && nr.TeamId == champTeam.TeamId).Select(nr => nr.RacerId).ToList();
+			return table.Where(qr => qr.ChampId == champTeam.ChampId && racerIds.Contains(qr.RacerId));
 		}
 	}
 
@@ -75,7 +76,7 @@ namespace GardeRio.RaceManager.Core.ObjectManager
             // Rows whose TeamNettingId is null never match here, even though GetNettings falls
             // back to the racer's NettingId for them.
             return Table
-                .ForTeam(champTeam)
+                .ForTeam(champTeam, netting)
                 .Where(cr=>cr.TeamNettingId==netting.Id)
                 .Select(cr => cr.Set(cr.Racer)).ToList();
         }

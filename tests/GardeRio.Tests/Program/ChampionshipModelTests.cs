@@ -118,6 +118,36 @@ namespace GardeRio.Tests.Program
             }
         }
 
+        [Fact]
+        public void TeamResultsListTheRacerUnderTheTeamChosenInTheNetting()
+        {
+            var model = Register(out var champ);
+            var code = champ.Carclasses[0].Code;
+            model.Carclasses[code].Value = true;
+            model.CarclassRacer[code].Value.TeamNettingId = 2;
+            var teams = new[] { "А", "Б" }.Select(n =>
+            {
+                var team = Team.New();
+                team.Desc = "Команда " + n + " " + Guid.NewGuid().ToString("N");
+                TeamHelper.Create(team);
+                return ChampionshipHelper.AddTeam(champ, team);
+            }).ToList();
+
+            // in the class protocol: team А in netting 2, team Б in netting 1
+            var comp = new CompetitionModel(champ, champ.GetChampCarclasses().First(c => c.Carclass.Code == code));
+            comp.NettingRacers[2].Single().NettingRacer.TeamId = teams[0].TeamId;
+            comp.NettingRacers[1].Single().NettingRacer.TeamId = teams[1].TeamId;
+
+            Func<ChampTeam, int, Dictionary<string, CarclassRacer>> results =
+                (team, netting) => new ChampTeamModel(champ, team, champ.Nettings.Single(n => n.Id == netting)).Racers;
+            var listed = Assert.Single(results(teams[0], 2));
+            Assert.Equal(code, listed.Key);
+            Assert.Equal(model.ChampRacer.RacerId, listed.Value.Racer.Id);
+            Assert.Empty(results(teams[0], 1));
+            Assert.Empty(results(teams[1], 2));
+            Assert.Empty(results(teams[1], 1));
+        }
+
         [Theory]
         [InlineData(null, null)]
         [InlineData(1, 400)]

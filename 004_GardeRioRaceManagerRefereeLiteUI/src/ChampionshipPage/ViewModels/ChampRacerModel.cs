@@ -78,7 +78,7 @@ namespace GardeRio.RaceManager.RefereeLiteUI.ChampionshipPage.ViewModels
                 if (carclassesDict.ContainsKey(cr.CarclassId) && Carclasses.ContainsKey(carclassesDict[cr.CarclassId]))
                 {
                     Carclasses[carclassesDict[cr.CarclassId]].Value = true;
-                    CarclassRacer[carclassesDict[cr.CarclassId]].Value = cr;
+                    CarclassRacer[carclassesDict[cr.CarclassId]].Value = cr.Set(champRacer);
                 }
             }
 
@@ -116,7 +116,7 @@ namespace GardeRio.RaceManager.RefereeLiteUI.ChampionshipPage.ViewModels
         {
             var codeCC = Champ.Carclasses.FirstOrDefault(c => c.Code == code);
             if (codeCC != null)
-                CarclassRacer[code].Value = ChampRacerHelper.AddCarclass(ChampRacer, codeCC);
+                CarclassRacer[code].Value = ChampRacerHelper.AddCarclass(ChampRacer, codeCC).Set(ChampRacer);
         }
 
         /// <summary>

@@ -7,6 +7,7 @@ namespace GardeRio.RaceManager.RefereeLiteUI.ChampionshipPage.ViewModels
     using GardeRio.RaceManager.Core.ObjectModel;
     using System;
     using System.Collections.Generic;
+    using System.Linq;
 
     public  class ChampTeamModel : IViewModel
     {
@@ -30,6 +31,16 @@ namespace GardeRio.RaceManager.RefereeLiteUI.ChampionshipPage.ViewModels
             ChampTeam = champTeam;
             ChampTeam.AutoSave = true;
             ChampTeam.Team.AutoSave = true;
+        }
+
+        /// <summary>
+        /// The team in one netting: Racers holds its racer of each car class (by code) in that netting.
+        /// </summary>
+        public ChampTeamModel(Championship champ, ChampTeam champTeam, INetting netting) : this(champ, champTeam)
+        {
+            var codes = champ.Carclasses.ToDictionary(c => c.Id, c => c.Code);
+            Racers = new Dictionary<string, CarclassRacer>();
+            champTeam.GetRacers(netting).ForEach(cr => Racers[codes[cr.CarclassId]] = cr);
         }
     }
 }

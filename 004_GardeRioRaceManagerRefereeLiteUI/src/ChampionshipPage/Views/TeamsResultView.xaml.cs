@@ -36,6 +36,15 @@ namespace GardeRio.RaceManager.RefereeLiteUI.ChampionshipPage.Views
             InitializeComponent();
             // Netting задаётся в разметке раньше, чем приходит DataContext: NettingData заполняется при его смене
             DataContextChanged += (o, e) => Netting = _netting;
+            // Команды зачёта и их гонщики читаются заново при каждом показе вкладки
+            TeamsView = new CollectionViewSource();
+            IsVisibleChanged += (o, e) =>
+            {
+                if (IsVisible && DataContext is ChampionshipModel champ && NettingData.Value != null)
+                {
+                    TeamsView.Source = champ.Teams.Select(t => new ChampTeamModel(champ.Champ, t.ChampTeam, NettingData.Value)).ToList();
+                }
+            };
         }
     }
 }
