@@ -11,6 +11,7 @@ using GardeRio.RaceManager.Core.ObjectLogic;
 using GardeRio.RaceManager.Core.ObjectManager;
 using GardeRio.RaceManager.Core.ObjectModel;
 using GardeRio.RaceManager.RefereeLiteUI.ChampionshipPage.ViewModels;
+using GardeRio.Tests.Core;
 using GrandPrixCompetition = GardeRio.RaceManager.RefereeLiteUI.Schema.GrandPrixCompetition;
 using Xunit;
 
@@ -40,7 +41,7 @@ namespace GardeRio.Tests.Program
             champ = Championship.New();
             ChampionshipHelper.Save(champ);
             var racer = Racer.New();
-            racer.Name = racer.Nick = "Гонщик " + Guid.NewGuid().ToString("N");
+            racer.Name = racer.Nick = CoreDb.Unique("Гонщик");
             RacerHelper.Create(racer);
             var chRacer = ChampionshipHelper.AddRacer(champ, racer);
             chRacer.AutoSave = true;
@@ -128,7 +129,7 @@ namespace GardeRio.Tests.Program
             var teams = new[] { "А", "Б" }.Select(n =>
             {
                 var team = Team.New();
-                team.Desc = "Команда " + n + " " + Guid.NewGuid().ToString("N");
+                team.Desc = CoreDb.Unique("Команда " + n);
                 TeamHelper.Create(team);
                 return ChampionshipHelper.AddTeam(champ, team);
             }).ToList();
