@@ -27,7 +27,7 @@ namespace GardeRio.RaceManager.RefereeLiteUI.ChampionshipPage.Views
             }
         }
 
-        public CollectionViewSource TeamsView { get; set; }
+        public CollectionViewSource TeamsView { get; set; } = new CollectionViewSource();
 
         public Property<INetting> NettingData { get; set; } = new Property<INetting>();
 
@@ -37,7 +37,6 @@ namespace GardeRio.RaceManager.RefereeLiteUI.ChampionshipPage.Views
             // Netting задаётся в разметке раньше, чем приходит DataContext: NettingData заполняется при его смене
             DataContextChanged += (o, e) => Netting = _netting;
             // Команды зачёта и их гонщики читаются заново при каждом показе вкладки
-            TeamsView = new CollectionViewSource();
             IsVisibleChanged += (o, e) =>
             {
                 if (IsVisible && DataContext is ChampionshipModel champ && NettingData.Value != null)
