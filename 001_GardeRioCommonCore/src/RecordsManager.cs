@@ -148,10 +148,10 @@ namespace GardeRio.Common.Core
                 lapTimes.RemoveAll();
                 foreach (var lt in LapTimeRecords)
                 {
-                    // Dates and times are written in the current culture's default format, and
-                    // Load parses them back with the same culture.
+                    // Dates are written in the round-trip format, so records set within one second
+                    // keep distinct keys and Load parses them back in any culture.
                     var lTime = lapTimes.PrependChild(doc.CreateElement("LapTime"));
-                    lTime.Attributes.Append(doc.CreateAttribute("date")).Value = lt.Key.ToString();
+                    lTime.Attributes.Append(doc.CreateAttribute("date")).Value = lt.Key.ToString("o");
                     lTime.Attributes.Append(doc.CreateAttribute("time")).Value = lt.Value.ToString();
                 }
                 var raceTime = modelClass.SelectSingleNode("RaceTime[@value='" + RaceTime + "']") ??
@@ -162,7 +162,7 @@ namespace GardeRio.Common.Core
                 foreach (var nl in NumLapsRecords)
                 {
                     var nLaps = raceTime.PrependChild(doc.CreateElement("NumLaps"));
-                    nLaps.Attributes.Append(doc.CreateAttribute("date")).Value = nl.Key.ToString();
+                    nLaps.Attributes.Append(doc.CreateAttribute("date")).Value = nl.Key.ToString("o");
                     nLaps.Attributes.Append(doc.CreateAttribute("laps")).Value = nl.Value.ToString();
                 }
                 // Records.xml is a relative path, so the file is written to the process's current
@@ -190,20 +190,22 @@ namespace GardeRio.Common.Core
                     doc.SelectNodes("Records/ModelClass[@value='" + ModelClass +
                                      "']/RaceTime[@value='" + RaceTime + "']/NumLaps");
                 if (nodes == null) return;
-                // A repeated date throws on Add; the catch logs it and leaves the dictionaries
-                // filled only up to that point.
+                // An entry that does not parse is skipped and a repeated date keeps the last one,
+                // so the other records still load and the next Save keeps them.
                 NumLapsRecords.Clear();
                 foreach (XmlNode node in nodes)
-                    NumLapsRecords.Add(DateTime.Parse(node.Attributes["date"].Value),
-                                       Int32.Parse(node.Attributes["laps"].Value));
+                    if (DateTime.TryParse(node.Attributes["date"]?.Value, out var date) &&
+                        Int32.TryParse(node.Attributes["laps"]?.Value, out var laps))
+                        NumLapsRecords[date] = laps;
                 // The best count is the largest stored value, or 0 when there are none.
                 NumLaps.Value = NumLapsRecords.Count > 0 ? NumLapsRecords.Max(nl => nl.Value) : 0;
                 var ltNodes = doc.SelectNodes("Records/ModelClass[@value='" + ModelClass + "']/LapTimes/LapTime");
                 if (ltNodes == null) return;
                 LapTimeRecords.Clear();
                 foreach (XmlNode ltNode in ltNodes)
-                    LapTimeRecords.Add(DateTime.Parse(ltNode.Attributes["date"].Value),
-                                       TimeSpan.Parse(ltNode.Attributes["time"].Value));
+                    if (DateTime.TryParse(ltNode.Attributes["date"]?.Value, out var date) &&
+                        TimeSpan.TryParse(ltNode.Attributes["time"]?.Value, out var time))
+                        LapTimeRecords[date] = time;
                 LapTime.Value = LapTimeRecords.Count > 0 ? LapTimeRecords.Min(lt => lt.Value) : new TimeSpan(0,0,0,59,999);
             }
             catch (Exception ex)

@@ -21,15 +21,21 @@ namespace GardeRio.Common.Core
             // The action runs while the lock is held, so a ResumeProcess on another thread cannot
             // pulse in between the action and the wait.
             Monitor.Enter(olock);
+            try
+            {
+                if (action != null)
+                    action();
 
-            if (action != null)
-                action();
-
-            // Zero waits with no time limit; the result is true when a pulse woke the thread and
-            // false when the timeout ran out.
-            var r = (msecs == 0) ? Monitor.Wait(olock) : Monitor.Wait(olock, msecs);
-            Monitor.Exit(olock);
-            return r;
+                // Zero waits with no time limit; the result is true when a pulse woke the thread and
+                // false when the timeout ran out.
+                var r = (msecs == 0) ? Monitor.Wait(olock) : Monitor.Wait(olock, msecs);
+                return r;
+            }
+            finally
+            {
+                // Also released when the action throws, so later calls on the object do not block.
+                Monitor.Exit(olock);
+            }
         }
         /// <summary>
         /// Приостановить операцию

@@ -53,5 +53,24 @@ namespace GardeRio.Tests.Common
             Assert.Equal((TimeSpan.FromSeconds(35), 5), (Loaded("B").LapTime.Value, Loaded("B").NumLaps.Value));
             Assert.Equal(7, Loaded("B", 240).NumLaps.Value);
         }
+
+        [Fact]
+        public void RecordsOfOneSecondAndUnreadableEntriesLoseNoOtherRecord()
+        {
+            File.Delete("Records.xml");
+            var records = Loaded("C");
+            records.AddLapTime(TimeSpan.FromSeconds(40));
+            records.AddLapTime(TimeSpan.FromSeconds(38));
+            Assert.Equal((TimeSpan.FromSeconds(38), 2), (Loaded("C").LapTime.Value, Loaded("C").LapTimeRecords.Count));
+
+            // an entry that does not parse is skipped; the others load and are saved again
+            File.WriteAllText("Records.xml", "<Records><ModelClass value='D'><LapTimes>" +
+                "<LapTime date='never' time='00:00:30' /><LapTime date='2026-01-02T10:00:00' time='00:00:41' />" +
+                "</LapTimes></ModelClass></Records>");
+            records = Loaded("D");
+            Assert.Equal(TimeSpan.FromSeconds(41), records.LapTime.Value);
+            records.AddLapTime(TimeSpan.FromSeconds(39));
+            Assert.Equal(2, Loaded("D").LapTimeRecords.Count);
+        }
     }
 }

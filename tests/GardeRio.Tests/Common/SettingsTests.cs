@@ -3,6 +3,7 @@
  * from another installation's folder.
  */
 using System.IO;
+using System.Threading.Tasks;
 using GardeRio.Common.Core;
 using GardeRio.Common.Core.Emuns;
 using Xunit;
@@ -37,6 +38,15 @@ namespace GardeRio.Tests.Common
             var loaded = new SettingsManager();
             Assert.True(loaded.LoadTerminal());
             AssertChanged(loaded);
+        }
+
+        [Fact]
+        public void SuspendReleasesTheLockWhenItsActionThrows()
+        {
+            var save = new object();
+            Assert.Throws<IOException>(() => save.SuspendProcess(() => throw new IOException(), 100));
+            // another thread can still take the lock to resume
+            Assert.True(Task.Run(() => save.ResumeProcess()).Wait(5000));
         }
 
         [Fact]
