@@ -405,10 +405,10 @@ namespace GardeRio.Common.Log
 						if (q != null)
 						{
 							Monitor.Enter(q);
-	                        // The count is checked again under the monitor, because log enqueues
-	                        // and pulses under the same monitor; a message added after the outer
-	                        // check therefore still wakes or prevents this Wait.
-	                        if (q.Count == 0)
+	                        // The flag and the count are checked again under the monitor, because
+	                        // shutdown and log pulse under the same monitor; a shutdown or message
+	                        // after the outer check therefore still wakes or prevents this Wait.
+	                        if (alive && q.Count == 0)
 								Monitor.Wait(q);
 						}
 					}
@@ -579,8 +579,14 @@ namespace GardeRio.Common.Log
 			try
 			{
 				StreamWriter sw = new StreamWriter(Path.Combine(_logFolder, typeFile), true);
-				sw.WriteLine(msg);
-				sw.Close();
+				try
+				{
+					sw.WriteLine(msg);
+				}
+				finally
+				{
+					sw.Close();
+				}
 			}
 			catch (Exception e)
 			{
