@@ -98,6 +98,7 @@ namespace GardeRio.RaceManager.Core.ObjectManager
                 catch (Exception)
                 {
                     GlobalContext.Instance.DbManager.RollbackTransaction();
+                    throw;
                 }
             }
             return resultStage;

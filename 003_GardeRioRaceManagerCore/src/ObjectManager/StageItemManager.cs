@@ -3,8 +3,8 @@
  * number. AutoGenerate asks the stage schema for heat sizes, deletes the existing heats, inserts
  * new ones numbered from 1 and assigns racers to tracks in list order. AddRacer and DelRacer shift
  * the other racers' start tracks to open or close a gap before saving the moved racer. The public
- * entry points run inside a DbManager transaction that rolls back on any exception and does not
- * rethrow it, so callers get no error.
+ * entry points run inside a DbManager transaction that rolls back on any exception and rethrows
+ * it, so callers get the error.
  */
 using System;
 using System.Collections.Generic;
@@ -93,7 +93,7 @@ namespace GardeRio.RaceManager.Core.ObjectManager
 
         /// <summary>
         /// Loads the stage's racers and regenerates inside a transaction. Any failure is rolled
-        /// back and swallowed.
+        /// back and rethrown.
         /// </summary>
         public void AutoGenerate(CompStage compStage)
         {
@@ -108,6 +108,7 @@ namespace GardeRio.RaceManager.Core.ObjectManager
             catch (Exception)
             {
                 GlobalContext.Instance.DbManager.RollbackTransaction();
+                throw;
             }
         }
         
@@ -141,6 +142,7 @@ namespace GardeRio.RaceManager.Core.ObjectManager
             catch (Exception)
             {
                 GlobalContext.Instance.DbManager.RollbackTransaction();
+                throw;
             }
         }
 
@@ -167,6 +169,7 @@ namespace GardeRio.RaceManager.Core.ObjectManager
             catch (Exception)
             {
                 GlobalContext.Instance.DbManager.RollbackTransaction();
+                throw;
             }
         }
     }

@@ -38,6 +38,9 @@ namespace GardeRio.RaceManager.Core.ObjectModel
 		public static RacerResult New(CompRacer compRacer, INetting netting)
 		{
 			RacerResult racerResult = RacerResultManager.Instance.CreateInstance();
+			racerResult.CompId = compRacer.CompId;
+			racerResult.RacerId = compRacer.RacerId;
+			racerResult.NettingId = netting.Id;
 			return racerResult;
 		}
 

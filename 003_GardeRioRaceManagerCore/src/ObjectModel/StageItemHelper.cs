@@ -30,7 +30,7 @@ namespace GardeRio.RaceManager.Core.ObjectModel
 
         /// <summary>
         /// A null startPosition appends the racer after the highest track. Failures are rolled back
-        /// inside the manager and never reach the caller.
+        /// inside the manager and rethrown to the caller.
         /// </summary>
         public static void AddRacer(this StageItem stageItem, StageRacer stageRacer, int? startPosition = null)
         {

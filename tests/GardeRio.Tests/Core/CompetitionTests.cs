@@ -6,6 +6,7 @@ using System;
 using System.Linq;
 using GardeRio.RaceManager.Core.Core;
 using GardeRio.RaceManager.Core.ObjectLogic;
+using GardeRio.RaceManager.Core.ObjectManager;
 using GardeRio.RaceManager.Core.ObjectModel;
 using Xunit;
 using ChampionshipSchema = GardeRio.RaceManager.RefereeLiteUI.Schema.Championship;
@@ -152,6 +153,20 @@ namespace GardeRio.Tests.Core
             Assert.Equal(new[] { b, c, a }, comp.GetResultComp(nettings[0]).Select(r => r.Racer.Id));
             Assert.Equal(new[] { 1, 2, 3 }, comp.GetResultComp(nettings[0]).Select(r => r.ResultPosition));
             Assert.Equal(new[] { b, c }, comp.GetResultComp(nettings[1]).Select(r => r.RacerId));
+            var made = RacerResult.New(entries[1], nettings[1]);
+            Assert.Equal((comp.Id, b, nettings[1].Id), (made.CompId, made.RacerId, made.NettingId));
+        }
+
+        [Fact]
+        public void StageThatFailsToCloseTellsTheCallerAndStaysOpen()
+        {
+            var comp = NewComp(2);
+            // read without its competition's schema, the stage can't rank its racers
+            var stage = CompStage.SelectActive().First(s => s.CompId == comp.Id);
+            stage.Status = StageStatus.Подведение;
+            stage.Save();
+            Assert.ThrowsAny<Exception>(() => stage.Result());
+            Assert.Equal(StageStatus.Подведение, CompStageManager.Instance.GetFromComp(comp).First(s => s.Stage == stage.Stage).Status);
         }
 
         [Theory]

@@ -3,6 +3,7 @@
  * as best and second best time, and the results.
  */
 using System;
+using System.Collections.Generic;
 using System.Linq;
 using GardeRio.RaceManager.Core.ObjectLogic;
 using GardeRio.RaceManager.Core.ObjectManager;
@@ -55,6 +56,16 @@ namespace GardeRio.Tests.Core
             Assert.Equal(new[] { racers[2].Id, racers[0].Id, racers[1].Id }, results.Select(qr => qr.Racer.Id));
             Assert.Equal(new TimeSpan?[] { S(61), S(70) }, new[] { results[0].BestTime, results[0].SecondTime });
             Assert.All(results, qr => Assert.Equal(2m, qr.NumLaps));
+        }
+
+        [Fact]
+        public void ListenersOfAQualRacerHearItsEditsAndDirtyFlag()
+        {
+            var qualRacer = QualRacerManager.Instance.CreateInstance();
+            var heard = new List<string>();
+            qualRacer.PropertyChanged += (o, e) => heard.Add(e.PropertyName);
+            qualRacer.Starting = 2;
+            Assert.Equal(new[] { "IsDirty", "Starting" }, heard);
         }
 
         [Theory]
