@@ -26,6 +26,11 @@ namespace GardeRio.RaceManager.RefereeLiteUI
                 return;
             }
 
+            // the previous view is let go, so it neither refreshes this group again nor keeps it
+            if (a.OldValue is ICollectionView old)
+                old.CollectionChanged -= racers_CollectionChanged;
+            Map.Remove(group);
+
             ICollectionView racers = a.NewValue as ICollectionView;
             if (racers == null)
             {

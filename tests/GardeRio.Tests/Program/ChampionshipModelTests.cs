@@ -97,6 +97,11 @@ namespace GardeRio.Tests.Program
             Assert.Same(NoneNetting.L, offered[0]);
             Assert.Equal(new[] { 1, 4 }, offered.Skip(1).Cast<INetting>().Select(n => n.Id));
             Assert.Equal(new[] { 1, 2, 4 }, model.RefreshAllowNettings(a.Code).Skip(1).Cast<INetting>().Select(n => n.Id));
+
+            // unticking one class of all drops that class alone
+            model.Carclasses[b.Code].Value = false;
+            Assert.Equal(champ.Carclasses.Where(c => c.Id != b.Id).Select(c => c.Id).OrderBy(i => i), saved());
+            Assert.False(model.AllCarClasses.Value);
         }
 
         [Fact]

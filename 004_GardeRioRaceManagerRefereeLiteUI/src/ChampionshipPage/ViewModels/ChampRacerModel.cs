@@ -104,7 +104,9 @@ namespace GardeRio.RaceManager.RefereeLiteUI.ChampionshipPage.ViewModels
             AllCarClasses.Value = Carclasses.All(kv => kv.Value.Value);
             AllCarClasses.ValueChanged += v =>
             {
-                if (!Carclasses.All(kv => kv.Value.Value == v))
+                // only a change of the all box itself: it is ticked while some class is not, or
+                // unticked while every class is (not when one class is unticked)
+                if (Carclasses.All(kv => kv.Value.Value) != v)
                     Carclasses.Values.ToList().ForEach(c => c.Value = v);
             };
         }
