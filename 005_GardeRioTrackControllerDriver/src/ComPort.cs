@@ -156,7 +156,7 @@ namespace GardeRio.TrackController.Driver
 				// still be waiting. A closed port leaves l at 0, which ends the loop.
 				do
 				{
-					if (Port.IsOpen)  l = Port.Read(buf, 0, 255);
+					l = Port.IsOpen ? Port.Read(buf, 0, 255) : 0;
 					for (int i = 0; i < l; i++)
 					{
 						Buffer.Enqueue(buf[i]);
@@ -244,7 +244,7 @@ namespace GardeRio.TrackController.Driver
 					{
 						i++;
 					}
-					if (i != 0)
+					if (i != 0 && FailCommand != null)
 						FailCommand(i.ToString());
 				}
 				if (Port.IsOpen)

@@ -76,9 +76,9 @@ namespace GardeRio.TrackController.Driver
 						if (q != null)
 						{
 							Monitor.Enter(q);
-							// Count is checked again under the lock, so an enqueue between the
-							// outer check and Wait is not missed.
-							if (q.Count == 0)
+							// The flag and count are checked again under the lock, so a shutdown or
+							// an enqueue between the outer check and Wait is not missed.
+							if (alive && q.Count == 0)
 							{
 								Monitor.Wait(q);
 							}

@@ -90,7 +90,9 @@ namespace GardeRio.TrackController.Driver
 						if (q != null)
 						{
 							Monitor.Enter(q);
-							if (q.Count == 0)
+							// Checked again under the lock, so a shutdown or a command between the
+							// outer check and Wait is not missed.
+							if (alive && q.Count == 0)
 							{
 								Monitor.Wait(q);
 							}
@@ -176,23 +178,26 @@ namespace GardeRio.TrackController.Driver
 			// Останавливает таймер
 			Timer.Change(600000, 600000);
 
+			// The lock object is taken before the entry can be seen, so a confirmation cannot
+			// pulse before the Wait below; until then Repeat's TryEnter fails and it tries again.
+			Monitor.Enter(check.LockObject);
+
 			lock (SentSyncCommands)
 				SentSyncCommands[cmd.Command] = check;
-
-			// The lock object is taken before the timer restarts, so a confirmation cannot pulse
-			// before the Wait below; until then Repeat's TryEnter fails and it tries again.
-			Monitor.Enter(check.LockObject);
 
 			// Возобновление работы таймера
 			Timer.Change(0, 600000);
 			
 			// With the defaults, the command goes out at about 0, 500, 1000 and 1500 ms before the
-			// 2000 ms wait ends. On timeout the entry is removed, so it stops repeating, and
+			// 2000 ms wait ends. On timeout the entry is removed unless a newer command with the
+			// same number replaced it, so it stops repeating, the lock object is released and
 			// SyncTimeoutException is thrown. With SendCheck false the wait is 6,000,000 ms.
 			if (!Monitor.Wait(check.LockObject, CommandCheckRequest.SendCheck ? ComPort.SyncWait : 6000000))
 			{
 				lock(SentSyncCommands)
-					SentSyncCommands.Remove(cmd.Command);
+					if (SentSyncCommands.ContainsKey(cmd.Command) && SentSyncCommands[cmd.Command] == check)
+						SentSyncCommands.Remove(cmd.Command);
+				Monitor.Exit(check.LockObject);
 				throw new SyncTimeoutException(cmd.Command);
 			}
 			Monitor.Exit(check.LockObject);
