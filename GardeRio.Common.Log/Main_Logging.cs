@@ -36,7 +36,7 @@ namespace GardeRio.Common.Log
 		/// <summary>
 		/// Максимальный уровень, до которого будут происходить запись в лог файл
 		/// </summary>
-		private static LogLevel _maxLogLevel = (LogLevel)LogLevel.DEBUG;
+		private static LogLevel _maxLogLevel = LogLevel.DEBUG;
 
 		/// <summary>
 		/// Конструктор по умолчанию
