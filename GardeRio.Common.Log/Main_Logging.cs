@@ -219,14 +219,14 @@ namespace GardeRio.Common.Log
                 // Frame 0 is Log itself, so frame 1 is the method that called Log; its declaring
                 // type and name become the Class and Method fields.
                 StackFrame lSF = lST.GetFrame(1);
-                MethodBase lClass = lSF.GetMethod();
+                MethodBase lCaller = lSF.GetMethod();
                 // Holding the lock during dispatch is cheap, because handler log calls only
                 // enqueue and return at once.
                 lock (mLoggers)
                 {
                     foreach (LoggerBase lHandler in mLoggers[level])
                     {
-                        lHandler.log(level, lClass.ReflectedType.Name, lClass.Name, title, msg);
+                        lHandler.log(level, lCaller.ReflectedType.Name, lCaller.Name, title, msg);
                     }
                 }
             }
