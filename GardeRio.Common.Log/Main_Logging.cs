@@ -575,10 +575,10 @@ namespace GardeRio.Common.Log
 		{
 			// The file name uses the current date, not the message time, so a message written just
 			// after midnight goes into the new day's file.
-			string typeFile = string.Format("{0}__{1}.log", DateTime.Now.ToString("yyyy.MM.dd"), (isError ? "Error" : "Msg"));
+			string fileName = string.Format("{0}__{1}.log", DateTime.Now.ToString("yyyy.MM.dd"), (isError ? "Error" : "Msg"));
 			try
 			{
-				StreamWriter sw = new StreamWriter(Path.Combine(_logFolder, typeFile), true);
+				StreamWriter sw = new StreamWriter(Path.Combine(_logFolder, fileName), true);
 				try
 				{
 					sw.WriteLine(msg);
