@@ -1,5 +1,5 @@
 /*
- * The other part of CarclassRacerManager, written from its callers: a championship racer's car
+ * The part of CarclassRacerManager for the rows of a championship: a championship racer's car
  * class rows keyed by their car class (ChampRacer.Carclasses), and adding a row to a championship
  * (CarclassRacerHelper.Add).
  */
