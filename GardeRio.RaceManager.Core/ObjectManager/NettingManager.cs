@@ -7,7 +7,7 @@ using GardeRio.RaceManager.Core.Core;
 using GardeRio.RaceManager.Core.ObjectModel;
 using BLToolkit.Mapping;
 
-namespace  GardeRio.RaceManager.Core.ObjectManager
+namespace GardeRio.RaceManager.Core.ObjectManager
 {
 	public class NettingManager: BaseManager<NettingManager, Netting>
 	{
