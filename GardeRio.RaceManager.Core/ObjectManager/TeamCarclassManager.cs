@@ -35,15 +35,15 @@ namespace GardeRio.RaceManager.Core.ObjectManager
         {
             // Builds a new row from the team's key, the car class Id and the netting Id; inserting
             // it again with the same values could create a duplicate.
-            var channel = CreateInstance();
-            channel.ChampId = champTeam.ChampId;
-            channel.TeamId = champTeam.TeamId;
-            channel.CarclassId = carclass.Id;
-            channel.NettingId = netting.Id;
-            this.Insert(channel);
+            var teamCarclass = CreateInstance();
+            teamCarclass.ChampId = champTeam.ChampId;
+            teamCarclass.TeamId = champTeam.TeamId;
+            teamCarclass.CarclassId = carclass.Id;
+            teamCarclass.NettingId = netting.Id;
+            this.Insert(teamCarclass);
 
-            channel.AutoSave = true;
-            return channel;
+            teamCarclass.AutoSave = true;
+            return teamCarclass;
         }
 
         public void DelCarclass(ChampTeam champTeam, INetting netting, TeamCarclass carclass)
