@@ -55,10 +55,10 @@ namespace GardeRio.RaceManager.Core.ObjectModel
             }
             else
             {
-                NettingRacer newChamp = NettingRacerManager.Instance.AddNettingRacer(champRacer, netting);
-                champRacer.Nettings[newChamp.NettingId] = newChamp;
+                NettingRacer nettingRacer = NettingRacerManager.Instance.AddNettingRacer(champRacer, netting);
+                champRacer.Nettings[nettingRacer.NettingId] = nettingRacer;
 
-                return newChamp;
+                return nettingRacer;
             }
         }
     }
