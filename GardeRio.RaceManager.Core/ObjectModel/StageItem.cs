@@ -43,11 +43,11 @@ namespace GardeRio.RaceManager.Core.ObjectModel
         /// </summary>
         public static StageItem New(CompStage compStage, int item)
         {
-            StageItem item_sti = AnyBaseManager<StageItemManager, StageItem>.Instance.CreateInstance();
-            item_sti.CompId = compStage.CompId;
-            item_sti.Stage = compStage.Stage;
-            item_sti.Item = item;
-            return item_sti;
+            StageItem stageItem = AnyBaseManager<StageItemManager, StageItem>.Instance.CreateInstance();
+            stageItem.CompId = compStage.CompId;
+            stageItem.Stage = compStage.Stage;
+            stageItem.Item = item;
+            return stageItem;
         }
     }
 }
