@@ -45,8 +45,8 @@ namespace GardeRio.RaceManager.Core.ObjectModel
             track.Length = 2500;
             track.NumberOfLanes = 8;
             // The loop count is fixed at 8 and does not read NumberOfLanes.
-            for ( int laneHorder = 0; laneHorder < 8; ++laneHorder )
-                track.Lanes.Add(TrackLane.New(track, laneHorder + 1, "#FF000000"));
+            for ( int laneIndex = 0; laneIndex < 8; ++laneIndex )
+                track.Lanes.Add(TrackLane.New(track, laneIndex + 1, "#FF000000"));
 
             return track;
         }
