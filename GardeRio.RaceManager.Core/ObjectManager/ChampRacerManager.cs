@@ -45,14 +45,14 @@ namespace GardeRio.RaceManager.Core.ObjectManager
             {
                 // New registrations start with status ChampRacerStatus.Зарегистрирован, and only
                 // rows with ChampRacerStatus.Верифицирован count as approved.
-                var id = Table.Value(cr => cr.ChampId, champ.Id).Value(cr => cr.RacerId, racer.Id).
+                var inserted = Table.Value(cr => cr.ChampId, champ.Id).Value(cr => cr.RacerId, racer.Id).
                     Value(cr => cr.Status, ChampRacerStatus.Зарегистрирован).
                     Insert();
 
                 // The row is read back after insert so the caller gets a ChampRacer with its
-                // championship and racer filled in; null is returned if the insert reports an id
-                // of 0 or less.
-                if (id > 0)
+                // championship and racer filled in; null is returned if the insert reports a row
+                // count of 0 or less.
+                if (inserted > 0)
                 {
                     return Table.Where(cr => (cr.ChampId == champ.Id) && (cr.RacerId == racer.Id)).
                         Fill(champ).FirstOrDefault();
