@@ -48,8 +48,8 @@ namespace GardeRio.RaceManager.Core.ObjectManager
 			// start as Ожидает.
 			if (Table.Count(qr => (qr.FrsId == qual.Id && qr.ScnId == racer.Id)) == 0)
 			{
-				int sc = BaseManager<QualRacerManager, QualRacer, Qualification, Racer>.Table.Value(qual.Id, racer.Id).Value(qr => qr.Starting, starting).Value(qr => qr.Status, QualRacerStatus.Ожидает).Insert();
-				if (sc <= 0)
+				int inserted = BaseManager<QualRacerManager, QualRacer, Qualification, Racer>.Table.Value(qual.Id, racer.Id).Value(qr => qr.Starting, starting).Value(qr => qr.Status, QualRacerStatus.Ожидает).Insert();
+				if (inserted <= 0)
 				{
 					return false;
 				}
