@@ -123,11 +123,11 @@ namespace GardeRio.RaceManager.Core.ObjectManager
                     // With no track given, the racer is appended after the highest track in the
                     // heat. For tracks 1, 2 and 3 that gives track 4, and for an empty heat Max
                     // yields null, which gives track 1.
-                    int? max = ((IQueryable<StageRacer>)StageRacerManager.Table).Racers(stageItem).Max(sr => sr.StartTrack);
+                    int? max = StageRacerManager.Table.Racers(stageItem).Max(sr => sr.StartTrack);
                     startTrack = (max ?? 0) + 1;
                 }
 
-                ((IQueryable<StageRacer>)StageRacerManager.Table).Racers(stageItem).
+                StageRacerManager.Table.Racers(stageItem).
                     Where(sr => sr.StartTrack >= startTrack).
                     Set(sr => sr.StartTrack, sr => sr.StartTrack + 1).Update();
 
@@ -152,7 +152,7 @@ namespace GardeRio.RaceManager.Core.ObjectManager
             {
                 GlobalContext.Instance.DbManager.BeginTransaction();
 
-                ((IQueryable<StageRacer>)StageRacerManager.Table).Racers(stageItem).
+                StageRacerManager.Table.Racers(stageItem).
                     Where(sr => sr.StartTrack > stageRacer.StartTrack).
                     Set(sr => sr.StartTrack, sr => sr.StartTrack-1).Update();
 
