@@ -25,8 +25,7 @@ namespace GardeRio.RaceManager.Core.Core
         /// </summary>
         public static IQueryable<TE> Select<TE>(this Table<TE> table, int? id) where TE : Entity
         {
-            IQueryable<TE> q = from e in table where e.Id == id select e;
-            return q;
+            return from e in table where e.Id == id select e;
         }
         /// <summary>
         /// When withoutException is true, any failure during execution returns an empty list, so

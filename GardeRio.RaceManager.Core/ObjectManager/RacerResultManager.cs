@@ -20,22 +20,19 @@ namespace GardeRio.RaceManager.Core.ObjectManager
         public static IQueryable<RacerResult> SelectByComp(this IQueryable<RacerResult> table,
             Competition comp)
         {
-            var q = from qr in table where qr.CompId == comp.Id select qr;
-            return q;
+            return from qr in table where qr.CompId == comp.Id select qr;
         }
 
         public static IQueryable<RacerResult> SelectByNetting(this IQueryable<RacerResult> table,
             INetting netting)
         {
-            var q = from qr in table where qr.NettingId == netting.Id select qr;
-            return q;
+            return from qr in table where qr.NettingId == netting.Id select qr;
         }
         public static IQueryable<RacerResult> Fill(this IQueryable<RacerResult> table)
         {
             // Each row is passed through Set together with its Racer association, so returned
             // results carry the racer without a second query.
-            var q = from qr in table select qr.Set(qr.Racer);
-            return q;
+            return from qr in table select qr.Set(qr.Racer);
         }
     }
     public class RacerResultManager : AnyBaseManager<RacerResultManager, RacerResult>

@@ -24,10 +24,9 @@ namespace GardeRio.RaceManager.Core.ObjectManager
         /// </summary>
         public static IQueryable<StageItem> SelectByStage(this IQueryable<StageItem> table, CompStage compStage)
         {
-            IQueryable<StageItem> q = from qr in table where 
+            return from qr in table where 
                                           qr.CompId == compStage.CompId && 
                                           qr.Stage == compStage.Stage select qr;
-            return q;
         }
     }
 

@@ -34,8 +34,7 @@ namespace GardeRio.RaceManager.Core.ObjectModel
 
 		public static Championship New()
 		{ 
-			Championship c = BaseManager<ChampionshipManager, Championship>.Instance.CreateInstance();
-			return c;
+			return BaseManager<ChampionshipManager, Championship>.Instance.CreateInstance();
 		}
 
 		public static List<Championship> SelectActive()
