@@ -29,12 +29,12 @@ namespace GardeRio.RaceManager.Core.ObjectModel
         }
 
         /// <summary>
-        /// A null startPosition appends the racer after the highest track. Failures are rolled back
+        /// A null startTrack appends the racer after the highest track. Failures are rolled back
         /// inside the manager and rethrown to the caller.
         /// </summary>
-        public static void AddRacer(this StageItem stageItem, StageRacer stageRacer, int? startPosition = null)
+        public static void AddRacer(this StageItem stageItem, StageRacer stageRacer, int? startTrack = null)
         {
-            StageItemManager.Instance.AddRacer(stageItem, stageRacer, startPosition);
+            StageItemManager.Instance.AddRacer(stageItem, stageRacer, startTrack);
         }
 
         public static void DelRacer(this StageItem stageItem, StageRacer stageRacer)
