@@ -106,8 +106,8 @@ namespace GardeRio.RaceManager.RefereeLiteUI.ChampionshipPage.ViewModels
 
             foreach (var racerModel in Racers)
             {
-                var i = AllRacers.FirstOrDefault(r => r.Id == racerModel.ChampRacer.RacerId);
-                if (i != null) AllRacers.Remove(i);
+                var racer = AllRacers.FirstOrDefault(r => r.Id == racerModel.ChampRacer.RacerId);
+                if (racer != null) AllRacers.Remove(racer);
             }
             
 
@@ -122,8 +122,8 @@ namespace GardeRio.RaceManager.RefereeLiteUI.ChampionshipPage.ViewModels
 
             foreach (var teamModel in Teams)
             {
-                var i = AllTeams.FirstOrDefault(r => r.Id == teamModel.ChampTeam.TeamId);
-                if (i != null) AllTeams.Remove(i);
+                var team = AllTeams.FirstOrDefault(r => r.Id == teamModel.ChampTeam.TeamId);
+                if (team != null) AllTeams.Remove(team);
             }
 
             Carclasses = champ.Carclasses;
