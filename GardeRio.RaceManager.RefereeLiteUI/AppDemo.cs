@@ -16,7 +16,7 @@ namespace GardeRio.RaceManager.RefereeLiteUI
         private Int16 _raceTime;
         private readonly Timer _raceTimer;
         private readonly List<Timer> _lapTimers;
-        private readonly Random _lapTime;
+        private readonly Random _random;
         private readonly int[] _laps;
         private readonly DateTime[] _dates;
         private DateTime _partDate;
@@ -26,18 +26,18 @@ namespace GardeRio.RaceManager.RefereeLiteUI
             _raceTimer = new Timer { Interval = 1000 };
             _raceTimer.Elapsed += RaceTimer;
 
-            _lapTime = new Random();
+            _random = new Random();
 
             _lapTimers = new List<Timer>(8);
 
             for (int i = 0; i < 8; i++)
             {
-                var timer = new Timer { Interval = _lapTime.Next(5000, 6000), AutoReset = true };
+                var timer = new Timer { Interval = _random.Next(5000, 6000), AutoReset = true };
                 _lapTimers.Add(timer);
 
                 timer.Elapsed += (o, e) =>
                 {
-                    timer.Interval = _lapTime.Next(4000, 7000);
+                    timer.Interval = _random.Next(4000, 7000);
                     _raceTimer.Start();
                 };
 
