@@ -230,9 +230,9 @@ namespace GardeRio.RaceManager.RefereeLiteUI.Schema
                 Name = name;
             }
             
-            public static bool IsNetting(CompRacer stageRacer, INetting netting)
+            public static bool IsNetting(CompRacer compRacer, INetting netting)
             {
-                return stageRacer.NettingId >= netting.Id;
+                return compRacer.NettingId >= netting.Id;
             }
         }
         #endregion

@@ -158,8 +158,8 @@ namespace GardeRio.RaceManager.RefereeLiteUI.Schema
                 SubReferee = subReferee;
             }
 
-            public static bool IsNetting(ChampRacer stageRacer, INetting netting)
-                => stageRacer.NettingId != null && AccessMap.ContainsKey(stageRacer.NettingId.Value) ? AccessMap[stageRacer.NettingId.Value].Contains(netting.Id) : false;
+            public static bool IsNetting(ChampRacer champRacer, INetting netting)
+                => champRacer.NettingId != null && AccessMap.ContainsKey(champRacer.NettingId.Value) ? AccessMap[champRacer.NettingId.Value].Contains(netting.Id) : false;
 
             public static readonly Netting V = new Netting(1, "В", "Взрослые", "Кубок России по автомодельному спорту (трассовые модели)", "Главный судья СВК", "Иванов И.И.", "Заместитель главного судьи СВК", "Петров П.П.");
             public static readonly Netting U = new Netting(2, "Ю", "Юноши", "Кубок России по автомодельному спорту (трассовые модели) среди юношей", "Главный судья СВК", "Иванов И.И.", "Заместитель главного судьи СВК", "Петров П.П.");
