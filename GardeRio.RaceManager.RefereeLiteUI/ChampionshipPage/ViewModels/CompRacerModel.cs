@@ -25,7 +25,7 @@ namespace GardeRio.RaceManager.RefereeLiteUI.ChampionshipPage.ViewModels
             {
                 return TeamPosition != null
                            ? (TeamPosition > TeamScoresMap.Count ? (int?)null : TeamScoresMap[TeamPosition.Value - 1])
-                           : (int?)null;
+                           : null;
             }
         }
         protected readonly List<string> ResultRanksMap = new List<string> { "", "" };
