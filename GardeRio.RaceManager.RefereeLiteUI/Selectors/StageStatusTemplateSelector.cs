@@ -48,7 +48,7 @@ namespace GardeRio.RaceManager.RefereeLiteUI.Selectors
             }
         }
 
-        public DataTemplate CompetedTemplates
+        public DataTemplate CompletedTemplates
         {
             set
             {
