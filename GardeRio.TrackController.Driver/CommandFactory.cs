@@ -461,24 +461,24 @@ namespace GardeRio.TrackController.Driver
         {
             if (cmd.Command < 88)
             {
-                int track = cmd.Command / 8;
-                int comm = cmd.Command % 8;
-                if (CurrentState == TerminalState.None && track != 5) 
+                int command = cmd.Command / 8;
+                int track = cmd.Command % 8;
+                if (CurrentState == TerminalState.None && command != 5) 
                     return;
 
-                if (CurrentState == TerminalState.RunMode && RunStateTrackCommands(track, comm, cmd)) 
+                if (CurrentState == TerminalState.RunMode && RunStateTrackCommands(command, track, cmd)) 
                     return;
 
-                AllStateTrackCommands(track, comm, cmd);
+                AllStateTrackCommands(command, track, cmd);
                 return;
             }
 
             // General codes are renumbered from 0, so Command 108 gives 20. While CurrentState is
             // None, only 20 and 25 go on.
-            int comm2 = cmd.Command - (11 * 8);
+            int generalCommand = cmd.Command - (11 * 8);
             if (CurrentState == TerminalState.None)
             {
-                int x = comm2;
+                int x = generalCommand;
                 switch (x)
                 {
                     case 20:
@@ -489,10 +489,10 @@ namespace GardeRio.TrackController.Driver
                 }
             }
 
-            if (CurrentState == TerminalState.RunMode && RunStateCommands(comm2, cmd)) 
+            if (CurrentState == TerminalState.RunMode && RunStateCommands(generalCommand, cmd)) 
                 return;
 
-            AllStateCommands(comm2, cmd);
+            AllStateCommands(generalCommand, cmd);
         }
 
         /// <summary>
