@@ -478,8 +478,7 @@ namespace GardeRio.TrackController.Driver
             int generalCommand = cmd.Command - (11 * 8);
             if (CurrentState == TerminalState.None)
             {
-                int x = generalCommand;
-                switch (x)
+                switch (generalCommand)
                 {
                     case 20:
                     case 25:
@@ -502,10 +501,9 @@ namespace GardeRio.TrackController.Driver
         /// </summary>
         public static bool RunStateTrackCommands(int command, int track, CommandMessage cmd)
         {
-            int x = command;
-            if (x < 8)
+            if (command < 8)
             {
-                switch (x)
+                switch (command)
                 {
                     case 0:
                         if (StartTrack != null)
@@ -543,8 +541,7 @@ namespace GardeRio.TrackController.Driver
                 return true;
             }
 
-            int x2 = command;
-            switch (x2)
+            switch (command)
             {
                 case 8:
                     if (GreenLight != null)
@@ -566,8 +563,7 @@ namespace GardeRio.TrackController.Driver
         /// </summary>
         public static bool RunStateCommands(int command, CommandMessage cmd)
         {
-            int x = command;
-            switch (x)
+            switch (command)
             {
                 case 10:
                     if (AddToken != null)
@@ -612,8 +608,7 @@ namespace GardeRio.TrackController.Driver
         /// </summary>
         public static void AllStateTrackCommands(int command, int track, CommandMessage cmd)
         {
-            int x = command;
-            if (x != 5)
+            if (command != 5)
                 return;
 
             if (LpcInfoTrack != null)
@@ -633,8 +628,7 @@ namespace GardeRio.TrackController.Driver
         /// </summary>
         public static void AllStateCommands(int command, CommandMessage cmd)
         {
-            int x = command;
-            switch (x)
+            switch (command)
             {
                 case 0:
                     CurrentState = TerminalState.None;
