@@ -507,7 +507,7 @@ namespace GardeRio.TrackController.Driver
                 {
                     case 0:
                         if (StartTrack != null)
-                            StartTrack.Invoke((int)track, BitConverter.ToUInt16(new byte[] { cmd.Data[1], cmd.Data[0] }, 0));
+                            StartTrack.Invoke(track, BitConverter.ToUInt16(new byte[] { cmd.Data[1], cmd.Data[0] }, 0));
                         ComWriter.SendCheckCommand(cmd);
                         break;
                     case 1:
@@ -522,7 +522,7 @@ namespace GardeRio.TrackController.Driver
                         break;
                     case 3:
                         if (SetPosData != null)
-                            SetPosData.Invoke(track, (int)BitConverter.ToUInt16(new byte[] { cmd.Data[1], cmd.Data[0] }, 0), BitConverter.ToUInt32(new byte[] { 0, cmd.Data[4], cmd.Data[3], cmd.Data[2] }, 0));
+                            SetPosData.Invoke(track, BitConverter.ToUInt16(new byte[] { cmd.Data[1], cmd.Data[0] }, 0), BitConverter.ToUInt32(new byte[] { 0, cmd.Data[4], cmd.Data[3], cmd.Data[2] }, 0));
                         ComWriter.SendCheckCommand(cmd);
                         break;
                     case 4:
@@ -567,7 +567,7 @@ namespace GardeRio.TrackController.Driver
             {
                 case 10:
                     if (AddToken != null)
-                        AddToken.Invoke((int)BitConverter.ToUInt16(new byte[] { cmd.Data[1], cmd.Data[0] }, 0));
+                        AddToken.Invoke(BitConverter.ToUInt16(new byte[] { cmd.Data[1], cmd.Data[0] }, 0));
                     ComWriter.SendCheckCommand(cmd);
                     break;
                 case 11:
@@ -616,7 +616,7 @@ namespace GardeRio.TrackController.Driver
                 TrackState state = TrackState.None;
                 if (Enum.IsDefined(typeof(TrackState), Convert.ToInt32(cmd.Data[0])))
                     state = (TrackState)Enum.ToObject(typeof(TrackState), (Convert.ToInt32(cmd.Data[0])));
-                LpcInfoTrack.Invoke(track, state, cmd.Data[1] == (byte)1, cmd.Data[2] == (byte)1, cmd.Data[3] == (byte)1, cmd.Data[4] == (byte)1, cmd.ResBits[0], cmd.ResBits[1]);
+                LpcInfoTrack.Invoke(track, state, cmd.Data[1] == 1, cmd.Data[2] == 1, cmd.Data[3] == 1, cmd.Data[4] == 1, cmd.ResBits[0], cmd.ResBits[1]);
                 ComWriter.SendCheckCommand(cmd);
             }
         }
@@ -651,7 +651,7 @@ namespace GardeRio.TrackController.Driver
                 // read high byte first; Data[4] is cast straight to LpcState.
                 case 3:
                     if (LpcInfoVersion != null)
-                        LpcInfoVersion.Invoke(new AppVersion(Convert.ToUInt16(cmd.Data[0]), Convert.ToUInt16(cmd.Data[1]), BitConverter.ToUInt16(new byte[] { cmd.Data[3], cmd.Data[2] }, 0)), (LpcState)(int)cmd.Data[4], cmd.ResBits[0], cmd.ResBits[1]);
+                        LpcInfoVersion.Invoke(new AppVersion(Convert.ToUInt16(cmd.Data[0]), Convert.ToUInt16(cmd.Data[1]), BitConverter.ToUInt16(new byte[] { cmd.Data[3], cmd.Data[2] }, 0)), (LpcState)cmd.Data[4], cmd.ResBits[0], cmd.ResBits[1]);
                     ComWriter.SendCheckCommand(cmd);
                     break;
                 // Data[4] counts blocks of 30 days added to Data[3] days, followed by hours,
