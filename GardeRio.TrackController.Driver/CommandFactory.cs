@@ -463,7 +463,7 @@ namespace GardeRio.TrackController.Driver
             {
                 int command = cmd.Command / 8;
                 int track = cmd.Command % 8;
-                if (CurrentState == TerminalState.None && command != 5) 
+                if (CurrentState == TerminalState.None && command != (int)TrackCmd.OST_Info___) 
                     return;
 
                 if (CurrentState == TerminalState.RunMode && RunStateTrackCommands(command, track, cmd)) 
@@ -480,8 +480,8 @@ namespace GardeRio.TrackController.Driver
             {
                 switch (generalCommand)
                 {
-                    case 20:
-                    case 25:
+                    case (int)GeneralCmd.IS_ModeStop:
+                    case (int)GeneralCmd.IS_LPC_Diag:
                         break;
                     default:
                         return;
@@ -505,32 +505,32 @@ namespace GardeRio.TrackController.Driver
             {
                 switch (command)
                 {
-                    case 0:
+                    case (int)TrackCmd.OST_Start__:
                         if (StartTrack != null)
                             StartTrack.Invoke(track, BitConverter.ToUInt16(new byte[] { cmd.Data[1], cmd.Data[0] }, 0));
                         ComWriter.SendCheckCommand(cmd);
                         break;
-                    case 1:
+                    case (int)TrackCmd.OST_Finish_:
                         if (StopTrack != null)
                             StopTrack.Invoke(track, Convert.ToUInt16(cmd.Data[0]));
                         ComWriter.SendCheckCommand(cmd);
                         break;
-                    case 2:
+                    case (int)TrackCmd.OST_Sens_1_:
                         if (SetLapData != null)
                             SetLapData.Invoke(track, Convert.ToInt32(cmd.Data[0]), BitConverter.ToUInt16(new byte[] { cmd.Data[2], cmd.Data[1] }, 0), BitConverter.ToUInt16(new byte[] { cmd.Data[4], cmd.Data[3] }, 0));
                         ComWriter.SendCheckCommand(cmd);
                         break;
-                    case 3:
+                    case (int)TrackCmd.OST_Sens_2_:
                         if (SetPosData != null)
                             SetPosData.Invoke(track, BitConverter.ToUInt16(new byte[] { cmd.Data[1], cmd.Data[0] }, 0), BitConverter.ToUInt32(new byte[] { 0, cmd.Data[4], cmd.Data[3], cmd.Data[2] }, 0));
                         ComWriter.SendCheckCommand(cmd);
                         break;
-                    case 4:
+                    case (int)TrackCmd.OST_ClrScr_:
                         if (ClearResult != null)
                             ClearResult.Invoke(track);
                         ComWriter.SendCheckCommand(cmd);
                         break;
-                    case 6:
+                    case (int)TrackCmd.OST_Rolling:
                         if (Rolling != null)
                             Rolling.Invoke(track, cmd.Data[0] != 0);
                         ComWriter.SendCheckCommand(cmd);
@@ -543,11 +543,11 @@ namespace GardeRio.TrackController.Driver
 
             switch (command)
             {
-                case 8:
+                case (int)TrackCmd.OAT_GreenLt:
                     if (GreenLight != null)
                         GreenLight.Invoke(track, Convert.ToUInt16(cmd.Data[0]));
                     break;
-                case 9:
+                case (int)TrackCmd.OAT_TimeLft:
                     if (SetCountdown != null)
                         SetCountdown.Invoke(track, BitConverter.ToUInt16(new byte[] { cmd.Data[1], cmd.Data[0] }, 0), cmd.ResBits[0]);
                     break;
@@ -565,32 +565,32 @@ namespace GardeRio.TrackController.Driver
         {
             switch (command)
             {
-                case 10:
+                case (int)GeneralCmd.OS_NewCoin_:
                     if (AddToken != null)
                         AddToken.Invoke(BitConverter.ToUInt16(new byte[] { cmd.Data[1], cmd.Data[0] }, 0));
                     ComWriter.SendCheckCommand(cmd);
                     break;
-                case 11:
+                case (int)GeneralCmd.OA_SS_Count:
                     if (SyncStartTimeOut != null)
                         SyncStartTimeOut.Invoke(Convert.ToInt16(cmd.Data[0]));
                     break;  
-                case 12:
+                case (int)GeneralCmd.OS_SS_Clear:
                     if (SyncStartClear != null)
                         SyncStartClear.Invoke();
                     ComWriter.SendCheckCommand(cmd);
                     break;
                 // Acknowledges before raising StopedComp, which runs on a thread-pool thread so
                 // that the reader thread goes on at once.
-                case 15:
+                case (int)GeneralCmd.OS_MC_Stop_:
                     ComWriter.SendCheckCommand(cmd);
                     if (StopedComp != null)
                         System.Threading.Tasks.Task.Run(StopedComp);
                     break;
-                case 16:
+                case (int)GeneralCmd.OA_MC_Green:
                     if (GreenLightComp != null)
                         GreenLightComp.Invoke(Convert.ToUInt16(cmd.Data[0]));
                     break;
-                case 17:
+                case (int)GeneralCmd.OA_MC_TimeL:
                     if (TimeLeftComp != null)
                         TimeLeftComp.Invoke(BitConverter.ToUInt16(new byte[] { cmd.Data[1], cmd.Data[0] }, 0));
                     break;
@@ -608,7 +608,7 @@ namespace GardeRio.TrackController.Driver
         /// </summary>
         public static void AllStateTrackCommands(int command, int track, CommandMessage cmd)
         {
-            if (command != 5)
+            if (command != (int)TrackCmd.OST_Info___)
                 return;
 
             if (LpcInfoTrack != null)
@@ -630,26 +630,26 @@ namespace GardeRio.TrackController.Driver
         {
             switch (command)
             {
-                case 0:
+                case (int)GeneralCmd.OS_LPC_Init:
                     CurrentState = TerminalState.None;
                     ComWriter.SendCheckCommand(cmd);
                     if (StartInit != null)
                         StartInit.Invoke();
                     break;
-                case 1:
+                case (int)GeneralCmd.OS_Inc_Code:
                     if (IncorrectCode != null)
                         IncorrectCode.Invoke();
                     CurrentState = TerminalState.ConfigMode;
                     ComWriter.SendCheckCommand(cmd);
                     break;
-                case 2:
+                case (int)GeneralCmd.OS_LPC_WDOG:
                     if (Watchdog != null)
                         Watchdog.Invoke(Convert.ToUInt16(cmd.Data[0]));
                     ComWriter.SendCheckCommand(cmd);
                     break;
                 // The version is built from Data[0], Data[1] and a 16-bit value from Data[2..3]
                 // read high byte first; Data[4] is cast straight to LpcState.
-                case 3:
+                case (int)GeneralCmd.OS_LPC_Inf1:
                     if (LpcInfoVersion != null)
                         LpcInfoVersion.Invoke(new AppVersion(Convert.ToUInt16(cmd.Data[0]), Convert.ToUInt16(cmd.Data[1]), BitConverter.ToUInt16(new byte[] { cmd.Data[3], cmd.Data[2] }, 0)), (LpcState)cmd.Data[4], cmd.ResBits[0], cmd.ResBits[1]);
                     ComWriter.SendCheckCommand(cmd);
@@ -657,26 +657,26 @@ namespace GardeRio.TrackController.Driver
                 // Data[4] counts blocks of 30 days added to Data[3] days, followed by hours,
                 // minutes and seconds. Data[0..4] = 10, 20, 5, 3, 2 gives 63 days, 5 h, 20 min, 10
                 // s.
-                case 4:
+                case (int)GeneralCmd.OS_LPC_Inf2:
                     if (LpcInfoTime != null)
                         LpcInfoTime.Invoke(new TimeSpan(Convert.ToInt32(cmd.Data[4] * 30) + Convert.ToInt32(cmd.Data[3]), Convert.ToInt32(cmd.Data[2]), Convert.ToInt32(cmd.Data[1]), Convert.ToInt32(cmd.Data[0])), cmd.ResBits[0], cmd.ResBits[1]);
                     ComWriter.SendCheckCommand(cmd);
                     break;
-                case 5:
+                case (int)GeneralCmd.OS_LPC_Inf3:
                     if (LpcInfoSyncStart != null)
                         LpcInfoSyncStart.Invoke(cmd.ResBits[0]);
                     ComWriter.SendCheckCommand(cmd);
                     break;
                 // StopedTerminal is handed to CheckSyncCommand, and ConfigMode is set only when
                 // that call returns true.
-                case 20:
+                case (int)GeneralCmd.IS_ModeStop:
                     if (!ComWriter.CheckSyncCommand(cmd, StopedTerminal))
                         break;
                     CurrentState = TerminalState.ConfigMode;
                     break;
                 // A confirmed reply whose mode byte is neither 0x55 nor 0xAA returns before
                 // RunMode is set, leaving CurrentState unchanged.
-                case 21:
+                case (int)GeneralCmd.IS_ModeRun_:
                     if (!ComWriter.CheckSyncCommand(cmd))
                         break;
                     switch (cmd.Data[4])
@@ -696,13 +696,13 @@ namespace GardeRio.TrackController.Driver
                     break;
                 // A confirmed reply shuts down the writer, reader and port from within the receive
                 // path and resets CurrentState to None.
-                case 26:
+                case (int)GeneralCmd.IS_SoftISP_:
                     if (!ComWriter.CheckSyncCommand(cmd))
                         break;
 
                     StopPort();  
                     break;
-                case 35:
+                case (int)GeneralCmd.IS_MC_Start:
                     if (ComWriter.CheckSyncCommand(cmd) && StartedComp != null)
                         StartedComp.Invoke();
                     break;
