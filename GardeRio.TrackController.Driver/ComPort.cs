@@ -267,15 +267,15 @@ namespace GardeRio.TrackController.Driver
 					if (cmd.Command - 88 == (int)GeneralCmd.IS_LPC_Diag)
 					{
 						var version = Assembly.GetExecutingAssembly().GetName().Version;
-						var rin = new CommandMessage().Init(GeneralCmd.OS_LPC_Inf1);
+						var reply = new CommandMessage().Init(GeneralCmd.OS_LPC_Inf1);
 
-						rin.Data[0] = Convert.ToByte(version.Major);
-						rin.Data[1] = Convert.ToByte(version.Minor);
-						rin.Data[2] = 0;
-						rin.Data[3] = 0;
-						rin.Data[4] = 0;
+						reply.Data[0] = Convert.ToByte(version.Major);
+						reply.Data[1] = Convert.ToByte(version.Minor);
+						reply.Data[2] = 0;
+						reply.Data[3] = 0;
+						reply.Data[4] = 0;
 
-						msg = CommandMessageHelper.ToBytes(rin);
+						msg = CommandMessageHelper.ToBytes(reply);
 						// Эмуляция ответа контроллера
 						for (var i = 0; i < 8; i++)
 							Buffer.Enqueue(msg[i]);
