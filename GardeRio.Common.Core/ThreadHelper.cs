@@ -28,8 +28,7 @@ namespace GardeRio.Common.Core
 
                 // Zero waits with no time limit; the result is true when a pulse woke the thread and
                 // false when the timeout ran out.
-                var r = (msecs == 0) ? Monitor.Wait(olock) : Monitor.Wait(olock, msecs);
-                return r;
+                return (msecs == 0) ? Monitor.Wait(olock) : Monitor.Wait(olock, msecs);
             }
             finally
             {
