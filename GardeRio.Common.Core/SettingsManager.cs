@@ -969,8 +969,7 @@ namespace GardeRio.Common.Core
             if (element == null)
                 return new byte[0];
             EncryptedXml exml = new EncryptedXml();
-            byte[] rgbsoutput = exml.EncryptData(element, key, false);
-            return rgbsoutput;
+            return exml.EncryptData(element, key, false);
         }
 
         /// <summary>
