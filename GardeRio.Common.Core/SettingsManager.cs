@@ -974,10 +974,10 @@ namespace GardeRio.Common.Core
 
         /// <summary>
         /// Rebuilds the EncryptedData description around raw bytes from EncryptByte, decrypts them,
-        /// and replaces elenemt with the result. Unlike the other three methods, it has no null
+        /// and replaces element with the result. Unlike the other three methods, it has no null
         /// check.
         /// </summary>
-        public static void DecryptByte(XmlElement elenemt, byte[] data, SymmetricAlgorithm key)
+        public static void DecryptByte(XmlElement element, byte[] data, SymmetricAlgorithm key)
         {
             // Type and EncryptionMethod must match what EncryptByte produced. The AES-256 method
             // tells DecryptData the IV size to read from the front of data.
@@ -991,7 +991,7 @@ namespace GardeRio.Common.Core
             // The IV comes from the start of data, not from key.IV, so this works even though a
             // new IV was generated for each encryption.
             byte[] rgbsoutput = exml.DecryptData(ed, key);
-            exml.ReplaceData(elenemt, rgbsoutput);
+            exml.ReplaceData(element, rgbsoutput);
         }
 
         #endregion
