@@ -48,7 +48,7 @@ namespace GardeRio.Common.Core
         /// Allowed serial speeds. The BaudRate validator and its GetValues list both read this same
         /// list, so what is offered and what is accepted always match.
         /// </summary>
-        public static readonly List<int> BoundRates = new List<int> { 9600, 19200, 38400, 57600, 115200 };
+        public static readonly List<int> BaudRates = new List<int> { 9600, 19200, 38400, 57600, 115200 };
         /// <summary>
         /// Cipher used for every save and load. Terminal.dat can only be decrypted by an instance
         /// built from the same key bytes.
@@ -99,13 +99,13 @@ namespace GardeRio.Common.Core
                                Value = "COM1",
                            };
 
-            // Accepts only entries of BoundRates. For example, 9600 and 115200 pass, and 14400
+            // Accepts only entries of BaudRates. For example, 9600 and 115200 pass, and 14400
             // does not.
-            Property<int>.ValidExp fBaudRate = x => BoundRates.Contains(x);
+            Property<int>.ValidExp fBaudRate = x => BaudRates.Contains(x);
             BaudRate = new SelectProperty<int>(fBaudRate)
             {
                 Value = 9600,
-                GetValues = () => BoundRates,
+                GetValues = () => BaudRates,
             };
 
             Parity = new Property<Parity>
