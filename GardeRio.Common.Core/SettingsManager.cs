@@ -4,7 +4,7 @@
  * grouped under five XML sections: ComParams, ConlrollerParams, TerminalParams, AttrModeParams and
  * CompModeParams. SaveTerminal and LoadTerminal must use identical section and element names, or a
  * value is silently left at its default. One RijndaelManaged instance, built once in the
- * constructor, both encrypts and decrypts the file. The save lock object `save` is shared between
+ * constructor, both encrypts and decrypts the file. The lock object `_saveLock` is shared between
  * Save, which hands it to ThreadHelper.SuspendProcess, and SaveTerminal, which passes it to
  * ThreadHelper.ResumeProcess after the file is written.
  */
@@ -43,7 +43,7 @@ namespace GardeRio.Common.Core
         /// Lock token passed to ThreadHelper by both Save and SaveTerminal. It pairs the
         /// SuspendProcess call in one with the ResumeProcess call in the other.
         /// </summary>
-        private object save;
+        private object _saveLock;
         /// <summary>
         /// Allowed serial speeds. The BaudRate validator and its GetValues list both read this same
         /// list, so what is offered and what is accepted always match.
@@ -67,7 +67,7 @@ namespace GardeRio.Common.Core
 
         public SettingsManager()
         {
-            save = new object();
+            _saveLock = new object();
             // Save starts this timer; its callback SaveTerminal writes the file and releases Save.
             _timer = new Timer(SaveTerminal);
             // The key is 32 bytes, which AES-256 requires. Characters of _sKey are copied one per
@@ -474,7 +474,7 @@ namespace GardeRio.Common.Core
         /// </summary>
         public void Save()
         {
-            ThreadHelper.SuspendProcess(save, () => _timer.Change(0, 60000),10000);
+            ThreadHelper.SuspendProcess(_saveLock, () => _timer.Change(0, 60000),10000);
         }
 
         /// <summary>
@@ -579,7 +579,7 @@ namespace GardeRio.Common.Core
 
                 // Releases the lock passed to SuspendProcess. It is reached only after the file
                 // has been written.
-                ThreadHelper.ResumeProcess(save);
+                ThreadHelper.ResumeProcess(_saveLock);
             }
             catch (Exception ex)
             {
