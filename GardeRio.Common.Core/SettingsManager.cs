@@ -175,14 +175,14 @@ namespace GardeRio.Common.Core
 
             // The bounds cover the whole ushort range, so every ushort satisfies this expression.
             // The same expression is reused below for SensZerosFilter.
-            Property<ushort>.ValidExp fCoinLimit = x => x >= 0 && x <= 65535;
+            Property<ushort>.ValidExp fCoinLimit = x => x >= 0 && x <= ushort.MaxValue;
             CoinZerosFilter = new Property<ushort>(fCoinLimit)
             {
                 Value = 2000,
             };
 
             // Also spans the full ushort range, and is reused for SensOnesFilter.
-            Property<ushort>.ValidExp fDebounceLimit = x => x >= 0 && x <= 65535;
+            Property<ushort>.ValidExp fDebounceLimit = x => x >= 0 && x <= ushort.MaxValue;
             CoinOnesFilter = new Property<ushort>(fDebounceLimit)
             {
                 Value = 10,
@@ -255,7 +255,7 @@ namespace GardeRio.Common.Core
             };
 
             // This full-range ushort expression is shared with RollWatchDog below.
-            Property<ushort>.ValidExp fDemoTimeOut = x => x >= 0 && x<= 65535;
+            Property<ushort>.ValidExp fDemoTimeOut = x => x >= 0 && x<= ushort.MaxValue;
             DemoTimeOut = new Property<ushort>(fDemoTimeOut)
             {
                 Value = 10,
