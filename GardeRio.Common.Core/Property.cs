@@ -93,15 +93,15 @@ namespace GardeRio.Common.Core
             _emptyExp = x => false;
         }
 
-        public Property(ValidExp validExt)
+        public Property(ValidExp validExp)
         {
-            _validExp = validExt;
+            _validExp = validExp;
             _emptyExp = x => false;
         }
 
-        public Property(ValidExp validExt, EmptyExp emptyExp)
+        public Property(ValidExp validExp, EmptyExp emptyExp)
         {
-            _validExp = validExt;
+            _validExp = validExp;
             _emptyExp = emptyExp;
         }
 

@@ -37,12 +37,12 @@ namespace GardeRio.Common.Core
             : base(ignore)
         { }
 
-        public SelectProperty(ValidExp validExt)
-            : base(validExt)
+        public SelectProperty(ValidExp validExp)
+            : base(validExp)
         { }
 
-        public SelectProperty(ValidExp validExt, EmptyExp emptyExp)
-            : base(validExt, emptyExp)
+        public SelectProperty(ValidExp validExp, EmptyExp emptyExp)
+            : base(validExp, emptyExp)
         { }
     }
 }
