@@ -741,9 +741,9 @@ namespace GardeRio.Common.Core
 
                     XmlElement terminalMode = child["TerminalMode"];
                     node = terminalMode;
-                    TerminalMode terminalMode1;
-                    if (terminalMode != null && Enum.TryParse(node.FirstChild.Value, out terminalMode1))
-                        TerminalMode.Value = terminalMode1;
+                    TerminalMode terminalModeValue;
+                    if (terminalMode != null && Enum.TryParse(node.FirstChild.Value, out terminalModeValue))
+                        TerminalMode.Value = terminalModeValue;
 
                     XmlElement runPreviousMode = child["RunPreviousMode"];
                     node = runPreviousMode;
@@ -766,9 +766,9 @@ namespace GardeRio.Common.Core
 
                     XmlElement appLogLevel = child["AppLogLevel"];
                     node = appLogLevel;
-                    LogLevel appLogLevel1;
-                    if (appLogLevel != null && Enum.TryParse(node.FirstChild.Value, out appLogLevel1))
-                        AppLogLevel.Value = appLogLevel1;
+                    LogLevel appLogLevelValue;
+                    if (appLogLevel != null && Enum.TryParse(node.FirstChild.Value, out appLogLevelValue))
+                        AppLogLevel.Value = appLogLevelValue;
                 }
 
                 //Attr mode params
@@ -810,9 +810,9 @@ namespace GardeRio.Common.Core
 
                     XmlElement demoMode = child["DemoMode"];
                     node = demoMode;
-                    DemoMode demoMode1;
-                    if (demoMode != null && Enum.TryParse(node.FirstChild.Value, out demoMode1))
-                        DemoMode.Value = demoMode1;
+                    DemoMode demoModeValue;
+                    if (demoMode != null && Enum.TryParse(node.FirstChild.Value, out demoModeValue))
+                        DemoMode.Value = demoModeValue;
 
                     XmlElement isRollAfterDemo = child["IsRollAfterDemo"];
                     node = isRollAfterDemo;
@@ -856,11 +856,11 @@ namespace GardeRio.Common.Core
 
                     XmlElement numberOfTokens = child["NumberOfTokens"];
                     node = numberOfTokens;
-                    ulong numberOfTokens1;
+                    ulong numberOfTokensValue;
                     // The token counter is read from AttrModeParams, matching where SaveTerminal
                     // writes it.
-                    if (numberOfTokens != null && ulong.TryParse(node.FirstChild.Value, out numberOfTokens1))
-                        NumberOfTokens.Value = numberOfTokens1;
+                    if (numberOfTokens != null && ulong.TryParse(node.FirstChild.Value, out numberOfTokensValue))
+                        NumberOfTokens.Value = numberOfTokensValue;
                 }
 
                 //Comp mode params
