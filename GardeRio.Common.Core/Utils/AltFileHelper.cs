@@ -1,6 +1,6 @@
 /*
  * Opens a settings file either of this installation (in the working folder) or of another
- * installation, beside that installation's program file. Written from its callers in
+ * installation, beside that installation's program file. Called from
  * SettingsManager (SaveTerminal, LoadTerminal, ImportTerminal).
  */
 using System.IO;
