@@ -624,258 +624,214 @@ namespace GardeRio.Common.Core
                 XmlNode child;
 
                 //Com params
-                XmlElement comParams = settings["ComParams"];
-                child = comParams;
-                if (comParams != null)
+                child = settings["ComParams"];
+                if (child != null)
                 {
                     XmlElement portName = child["PortName"];
-                    XmlNode node = portName;
                     // An element with no text, such as an empty PortName tag, has a null
                     // FirstChild. Reading .Value then throws, and the catch path ends the whole
                     // load at that point.
                     if (portName != null)
-                        PortName.Value = node.FirstChild.Value;
+                        PortName.Value = portName.FirstChild.Value;
 
                     XmlElement baudRate = child["BaudRate"];
-                    node = baudRate;
                     int i;
                     // Each value is applied only when its element exists and parses. Otherwise the
                     // default from InitializeProperties, or an earlier loaded value, stays.
-                    if (baudRate != null && int.TryParse(node.FirstChild.Value, out i))
+                    if (baudRate != null && int.TryParse(baudRate.FirstChild.Value, out i))
                         BaudRate.Value = i;
 
                     System.IO.Ports.Parity parity;
                     XmlElement xmlParity = child["Parity"];
-                    node = xmlParity;
                     // Enum.TryParse accepts the member names that SaveTerminal writes through
                     // ToString, such as None or One.
-                    if (xmlParity != null && Enum.TryParse(node.FirstChild.Value, out parity))
+                    if (xmlParity != null && Enum.TryParse(xmlParity.FirstChild.Value, out parity))
                         Parity.Value = parity;
 
                     XmlElement dataBits = child["DataBits"];
-                    node = dataBits;
-                    if (dataBits != null && int.TryParse(node.FirstChild.Value, out i))
+                    if (dataBits != null && int.TryParse(dataBits.FirstChild.Value, out i))
                         DataBits.Value = i;
 
                     System.IO.Ports.StopBits stopBits;
                     XmlElement xmlStopBits = child["StopBits"];
-                    node = xmlStopBits;
-                    if (xmlStopBits != null && Enum.TryParse(node.FirstChild.Value, out stopBits))
+                    if (xmlStopBits != null && Enum.TryParse(xmlStopBits.FirstChild.Value, out stopBits))
                         StopBits.Value = stopBits;
 
                     XmlElement repeatDelay = child["RepeatDelay"];
-                    node = repeatDelay;
-                    if (repeatDelay != null && int.TryParse(node.FirstChild.Value, out i))
+                    if (repeatDelay != null && int.TryParse(repeatDelay.FirstChild.Value, out i))
                         RepeatDelay.Value = i;
                 }
 
                 //Controller params
-                XmlElement conlrollerParams = settings["ConlrollerParams"];
-                child = conlrollerParams;
-                if (conlrollerParams != null)
+                child = settings["ConlrollerParams"];
+                if (child != null)
                 {
                     XmlElement coinZerosFilter = child["CoinZerosFilter"];
-                    XmlNode node = coinZerosFilter;
                     ushort j;
-                    if (coinZerosFilter != null && ushort.TryParse(node.FirstChild.Value, out j))
+                    if (coinZerosFilter != null && ushort.TryParse(coinZerosFilter.FirstChild.Value, out j))
                         CoinZerosFilter.Value = j;
 
                     XmlElement coinOnesFilter = child["CoinOnesFilter"];
-                    node = coinOnesFilter;
-                    if (coinOnesFilter != null && ushort.TryParse(node.FirstChild.Value, out j))
+                    if (coinOnesFilter != null && ushort.TryParse(coinOnesFilter.FirstChild.Value, out j))
                         CoinOnesFilter.Value = j;
 
                     XmlElement coinSignalInvert = child["CoinSignalInvert"];
-                    node = coinSignalInvert;
                     bool d;
-                    if (coinSignalInvert != null && bool.TryParse(node.FirstChild.Value, out d))
+                    if (coinSignalInvert != null && bool.TryParse(coinSignalInvert.FirstChild.Value, out d))
                         CoinSignalInvert.Value = d;
                     XmlElement virtualCoin = child["VirtualCoin"];
-                    node = virtualCoin;
-                    if (virtualCoin != null && bool.TryParse(node.FirstChild.Value, out d))
+                    if (virtualCoin != null && bool.TryParse(virtualCoin.FirstChild.Value, out d))
                         VirtualCoin.Value = d;
 
                     XmlElement sensZerosFilter = child["SensZerosFilter"];
-                    node = sensZerosFilter;
-                    if (sensZerosFilter != null && ushort.TryParse(node.FirstChild.Value, out j))
+                    if (sensZerosFilter != null && ushort.TryParse(sensZerosFilter.FirstChild.Value, out j))
                         SensZerosFilter.Value = j;
 
                     XmlElement sensOnesFilter = child["SensOnesFilter"];
-                    node = sensOnesFilter;
-                    if (sensOnesFilter != null && ushort.TryParse(node.FirstChild.Value, out j))
+                    if (sensOnesFilter != null && ushort.TryParse(sensOnesFilter.FirstChild.Value, out j))
                         SensOnesFilter.Value = j;
 
                     XmlElement sensSignalInvert = child["SensSignalInvert"];
-                    node = sensSignalInvert;
-                    if (sensSignalInvert != null && bool.TryParse(node.FirstChild.Value, out d))
+                    if (sensSignalInvert != null && bool.TryParse(sensSignalInvert.FirstChild.Value, out d))
                         SensSignalInvert.Value = d;
 
                     XmlElement garageSens = child["GarageSens"];
-                    node = garageSens;
-                    if (garageSens != null && bool.TryParse(node.FirstChild.Value, out d))
+                    if (garageSens != null && bool.TryParse(garageSens.FirstChild.Value, out d))
                         GarageSens.Value = d;
 
                     XmlElement trackCount = child["TrackCount"];
-                    node = trackCount;
                     // TrackCount is applied here on success. It is set to 5 only in the catch
                     // path.
-                    if (trackCount != null && ushort.TryParse(node.FirstChild.Value, out j))
+                    if (trackCount != null && ushort.TryParse(trackCount.FirstChild.Value, out j))
                         TrackCount.Value = j;
                 }
 
                 //App params
-                XmlElement terminalParams = settings["TerminalParams"];
-                child = terminalParams;
-                if (terminalParams != null)
+                child = settings["TerminalParams"];
+                if (child != null)
                 {
                     XmlElement serialKey = child["SerialKey"];
-                    XmlNode node = serialKey;
                     if (serialKey != null)
-                        SerialKey.Value = node.FirstChild.Value;
+                        SerialKey.Value = serialKey.FirstChild.Value;
 
                     XmlElement openTab = child["OpenTab"];
-                    node = openTab;
                     int i;
-                    if (openTab != null && int.TryParse(node.FirstChild.Value, out i))
+                    if (openTab != null && int.TryParse(openTab.FirstChild.Value, out i))
                         OpenTab.Value = i;
 
                     XmlElement terminalMode = child["TerminalMode"];
-                    node = terminalMode;
                     TerminalMode terminalModeValue;
-                    if (terminalMode != null && Enum.TryParse(node.FirstChild.Value, out terminalModeValue))
+                    if (terminalMode != null && Enum.TryParse(terminalMode.FirstChild.Value, out terminalModeValue))
                         TerminalMode.Value = terminalModeValue;
 
                     XmlElement runPreviousMode = child["RunPreviousMode"];
-                    node = runPreviousMode;
                     bool b;
-                    if (runPreviousMode != null && bool.TryParse(node.FirstChild.Value, out b))
+                    if (runPreviousMode != null && bool.TryParse(runPreviousMode.FirstChild.Value, out b))
                         RunPreviousMode.Value = b;
 
                     XmlElement autoChoisePort = child["AutoChoisePort"];
-                    node = autoChoisePort;
-                    if (autoChoisePort != null && bool.TryParse(node.FirstChild.Value, out b))
+                    if (autoChoisePort != null && bool.TryParse(autoChoisePort.FirstChild.Value, out b))
                         AutoChoisePort.Value = b;
 
                     XmlElement timeLeft = child["TimeLeft"];
-                    node = timeLeft;
                     TimeSpan timeSpan;
                     // Loads the accumulated time saved by SaveTerminal. StartTime stays at
                     // construction time, so the next save adds only this run's elapsed time.
-                    if (timeLeft != null && TimeSpan.TryParse(node.FirstChild.Value, out timeSpan))
+                    if (timeLeft != null && TimeSpan.TryParse(timeLeft.FirstChild.Value, out timeSpan))
                         TimeLeft.Value = timeSpan;
 
                     XmlElement appLogLevel = child["AppLogLevel"];
-                    node = appLogLevel;
                     LogLevel appLogLevelValue;
-                    if (appLogLevel != null && Enum.TryParse(node.FirstChild.Value, out appLogLevelValue))
+                    if (appLogLevel != null && Enum.TryParse(appLogLevel.FirstChild.Value, out appLogLevelValue))
                         AppLogLevel.Value = appLogLevelValue;
                 }
 
                 //Attr mode params
-                XmlElement attrModeParams = settings["AttrModeParams"];
-                child = attrModeParams;
-                if (attrModeParams != null)
+                child = settings["AttrModeParams"];
+                if (child != null)
                 {
                     XmlElement raceTime = child["RaceTime"];
-                    XmlNode node = raceTime;
                     ushort j;
-                    if (raceTime != null && ushort.TryParse(node.FirstChild.Value, out j))
+                    if (raceTime != null && ushort.TryParse(raceTime.FirstChild.Value, out j))
                         RaceTime.Value = j;
 
                     XmlElement resultTimeOut = child["ResultTimeOut"];
-                    node = resultTimeOut;
-                    if (resultTimeOut != null && ushort.TryParse(node.FirstChild.Value, out j))
+                    if (resultTimeOut != null && ushort.TryParse(resultTimeOut.FirstChild.Value, out j))
                         ResultTimeOut.Value = j;
 
                     XmlElement isEnabledDemo = child["IsEnabledDemo"];
-                    node = isEnabledDemo;
                     bool b;
-                    if (isEnabledDemo != null && bool.TryParse(node.FirstChild.Value, out b))
+                    if (isEnabledDemo != null && bool.TryParse(isEnabledDemo.FirstChild.Value, out b))
                         IsEnabledDemo.Value = b;
 
                     XmlElement isEnabledRoll = child["IsEnabledRoll"];
-                    node = isEnabledRoll;
-                    if (isEnabledRoll != null && bool.TryParse(node.FirstChild.Value, out b))
+                    if (isEnabledRoll != null && bool.TryParse(isEnabledRoll.FirstChild.Value, out b))
                         IsEnabledRoll.Value = b;
 
                     XmlElement isEnabled3D = child["IsEnabled3D"];
-                    node = isEnabled3D;
-                    if (isEnabled3D != null && bool.TryParse(node.FirstChild.Value, out b))
+                    if (isEnabled3D != null && bool.TryParse(isEnabled3D.FirstChild.Value, out b))
                         IsEnabled3D.Value = b;
 
                     XmlElement demoTimeOut = child["DemoTimeOut"];
-                    node = demoTimeOut;
-                    if (demoTimeOut != null && ushort.TryParse(node.FirstChild.Value, out j))
+                    if (demoTimeOut != null && ushort.TryParse(demoTimeOut.FirstChild.Value, out j))
                         DemoTimeOut.Value = j;
 
                     XmlElement demoMode = child["DemoMode"];
-                    node = demoMode;
                     DemoMode demoModeValue;
-                    if (demoMode != null && Enum.TryParse(node.FirstChild.Value, out demoModeValue))
+                    if (demoMode != null && Enum.TryParse(demoMode.FirstChild.Value, out demoModeValue))
                         DemoMode.Value = demoModeValue;
 
                     XmlElement isRollAfterDemo = child["IsRollAfterDemo"];
-                    node = isRollAfterDemo;
-                    if (isRollAfterDemo != null && bool.TryParse(node.FirstChild.Value, out b))
+                    if (isRollAfterDemo != null && bool.TryParse(isRollAfterDemo.FirstChild.Value, out b))
                         IsRollAfterDemo.Value = b;
 
                     XmlElement isRollAfterRace = child["IsRollAfterRace"];
-                    node = isRollAfterRace;
-                    if (isRollAfterRace != null && bool.TryParse(node.FirstChild.Value, out b))
+                    if (isRollAfterRace != null && bool.TryParse(isRollAfterRace.FirstChild.Value, out b))
                         IsRollAfterRace.Value = b;
 
                     XmlElement rollWatchDog = child["RollWatchDog"];
-                    node = rollWatchDog;
-                    if (rollWatchDog != null && ushort.TryParse(node.FirstChild.Value, out j))
+                    if (rollWatchDog != null && ushort.TryParse(rollWatchDog.FirstChild.Value, out j))
                         RollWatchDog.Value = j;
 
                     XmlElement isSyncStart = child["IsSyncStart"];
-                    node = isSyncStart;
-                    if (isSyncStart != null && bool.TryParse(node.FirstChild.Value, out b))
+                    if (isSyncStart != null && bool.TryParse(isSyncStart.FirstChild.Value, out b))
                         IsSyncStart.Value = b;
 
                     XmlElement isClearResult = child["IsClearResult"];
-                    node = isClearResult;
-                    if (isClearResult != null && bool.TryParse(node.FirstChild.Value, out b))
+                    if (isClearResult != null && bool.TryParse(isClearResult.FirstChild.Value, out b))
                         IsClearResult.Value = b;
 
                     XmlElement syncStartTimeOut = child["SyncStartTimeOut"];
-                    node = syncStartTimeOut;
-                    if (syncStartTimeOut != null && ushort.TryParse(node.FirstChild.Value, out j))
+                    if (syncStartTimeOut != null && ushort.TryParse(syncStartTimeOut.FirstChild.Value, out j))
                         SyncStartTimeOut.Value = j;
 
                     XmlElement useLocalComp = child["UseLocalComp"];
-                    node = useLocalComp;
-                    if (useLocalComp != null && bool.TryParse(node.FirstChild.Value, out b))
+                    if (useLocalComp != null && bool.TryParse(useLocalComp.FirstChild.Value, out b))
                         UseLocalComp.Value = b;
 
                     XmlElement localCompMode = child["LocalCompMode"];
-                    node = localCompMode;
-                    if (localCompMode != null && ushort.TryParse(node.FirstChild.Value, out j))
+                    if (localCompMode != null && ushort.TryParse(localCompMode.FirstChild.Value, out j))
                         LocalCompMode.Value = j;
 
                     XmlElement numberOfTokens = child["NumberOfTokens"];
-                    node = numberOfTokens;
                     ulong numberOfTokensValue;
                     // The token counter is read from AttrModeParams, matching where SaveTerminal
                     // writes it.
-                    if (numberOfTokens != null && ulong.TryParse(node.FirstChild.Value, out numberOfTokensValue))
+                    if (numberOfTokens != null && ulong.TryParse(numberOfTokens.FirstChild.Value, out numberOfTokensValue))
                         NumberOfTokens.Value = numberOfTokensValue;
                 }
 
                 //Comp mode params
-                XmlElement compModeParams = settings["CompModeParams"];
-                child = compModeParams;
-                if (compModeParams != null)
+                child = settings["CompModeParams"];
+                if (child != null)
                 {
                     XmlElement numberOfComps = child["NumberOfComps"];
-                    var node = numberOfComps;
                     if (numberOfComps != null)
                     {
                         ulong j;
                         // A value that fails to parse leaves NumberOfComps unchanged rather than
                         // raising an error.
-                        if (ulong.TryParse(node.FirstChild.Value, out j))
+                        if (ulong.TryParse(numberOfComps.FirstChild.Value, out j))
                         {
                             NumberOfComps.Value = j;
                         }
